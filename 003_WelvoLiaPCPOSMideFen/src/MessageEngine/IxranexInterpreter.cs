@@ -1,0 +1,40 @@
+namespace WelvoLia.PCPOS.MideFen.MessageEngine
+{
+
+    public class IxranexInterpreter : Interpreter
+    {
+        public static IxranexInterpreter INSTANCE;
+
+        static IxranexInterpreter()
+        {
+            INSTANCE = new IxranexInterpreter();
+        }
+
+        public IxranexInterpreter()
+        {
+        }
+
+        public int getPackedLength(int nDataUnits)
+        {
+            return nDataUnits;
+        }
+
+        public void interpret(string data, byte[] b, int offset)
+        {
+            for (int i = data.Length - 1; i >= 0; i--)
+            {
+                b[offset + i] = (byte)data[i];
+            }
+        }
+
+        public string uninterpret(byte[] rawData, int offset, int length)
+        {
+            char[] dData = new char[length];
+            for (int i = 0; i < length; i++)
+            {
+                dData[i] = (char)rawData[offset + i];
+            }
+            return new string(dData);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace WelvoLia.PCPOS.MideFen.MessageEngine
+{
+    /// <summary>
+    /// Lets an entity log through a Logger tagged with a realm name.
+    /// </summary>
+    public interface LogSource
+    {
+        Logger getLogger();
+
+        string getRealm();
+
+        void setLogger(Logger logger, string realm);
+    }
+}
