@@ -5,8 +5,9 @@ namespace DibalM525
     public static class DibalRecordParser
     {
         /// <summary>
-        /// Needs at least 64 characters, or Substring throws ArgumentOutOfRangeException. The
-        /// receiver always passes 130 characters with nulls already turned into spaces.
+        /// Each field starts where the one before ends, so the record needs at least 130 characters,
+        /// or Substring throws ArgumentOutOfRangeException. The receiver always passes 130
+        /// characters with nulls already turned into spaces.
         /// </summary>
         public static Register_LY ParseLY(string raw)
         {
@@ -17,32 +18,32 @@ namespace DibalM525
             var obj = new Register_LY
             {
                 Initializer = raw.Substring(0, 2),
-                Key = raw.Substring(1, 2),
-                Group = raw.Substring(2, 2),
-                Key2 = raw.Substring(3, 1),
-                TicketNumber = raw.Substring(4, 6),
-                ClientKey = raw.Substring(5, 5),
-                NumberOfSection = raw.Substring(6, 2),
-                NumberOfMessage = raw.Substring(7, 2),
-                SignofTotalAmounts = raw.Substring(8, 1),
-                TotalAmount = raw.Substring(9, 9),
-                Seller = raw.Substring(10, 5),
-                PercentTotalDiscount = raw.Substring(11, 2),
-                SignOfRounding = raw.Substring(12, 1),
-                Rounding = raw.Substring(13, 2),
-                CentQuickAnimal2 = raw.Substring(14, 1),
-                CentQuickAnimal1 = raw.Substring(15, 1),
-                ItemCode = raw.Substring(16, 6),
-                Weight = raw.Substring(17, 6),
-                Sign = raw.Substring(18, 1),
-                Amount = raw.Substring(19, 9),
-                Price = raw.Substring(20, 7),
-                OperationKind = raw.Substring(21, 1),
-                VATKind = raw.Substring(22, 4),
-                DiscountPercent = raw.Substring(23, 2),
-                LinkOfTheAnimal1 = raw.Substring(24, 2),
-                LineArticle2 = raw.Substring(25, 38),
-                DateTimeString = raw.Substring(26, 10),
+                Key = raw.Substring(2, 2),
+                Group = raw.Substring(4, 2),
+                Key2 = raw.Substring(6, 1),
+                TicketNumber = raw.Substring(7, 6),
+                ClientKey = raw.Substring(13, 5),
+                NumberOfSection = raw.Substring(18, 2),
+                NumberOfMessage = raw.Substring(20, 2),
+                SignofTotalAmounts = raw.Substring(22, 1),
+                TotalAmount = raw.Substring(23, 9),
+                Seller = raw.Substring(32, 5),
+                PercentTotalDiscount = raw.Substring(37, 2),
+                SignOfRounding = raw.Substring(39, 1),
+                Rounding = raw.Substring(40, 2),
+                CentQuickAnimal2 = raw.Substring(42, 1),
+                CentQuickAnimal1 = raw.Substring(43, 1),
+                ItemCode = raw.Substring(44, 6),
+                Weight = raw.Substring(50, 6),
+                Sign = raw.Substring(56, 1),
+                Amount = raw.Substring(57, 9),
+                Price = raw.Substring(66, 7),
+                OperationKind = raw.Substring(73, 1),
+                VATKind = raw.Substring(74, 4),
+                DiscountPercent = raw.Substring(78, 2),
+                LinkOfTheAnimal1 = raw.Substring(80, 2),
+                LineArticle2 = raw.Substring(82, 38),
+                DateTimeString = raw.Substring(120, 10),
             };
 
 
@@ -54,10 +55,10 @@ namespace DibalM525
                 obj.Article2 = new LineArticle2
                     {
                         ItemCode = formated_article2.Substring(1, 6),
-                        Weight = formated_article2.Substring(2, 6),
-                        Amount = formated_article2.Substring(3, 10),
-                        Price = formated_article2.Substring(4, 7),
-                        OperationKind = formated_article2.Substring(5, 1),
+                        Weight = formated_article2.Substring(7, 6),
+                        Amount = formated_article2.Substring(13, 10),
+                        Price = formated_article2.Substring(23, 7),
+                        OperationKind = formated_article2.Substring(30, 1),
                     };
             }
 

@@ -1,0 +1,22 @@
+using System;
+
+namespace DeviceStubs
+{
+    /// <summary>
+    /// Starts one device stand-in by name: dotnet run --project stubs/DeviceStubs -- &lt;device&gt; &lt;options&gt;.
+    /// The tests start the same classes in-process.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : string.Empty)
+            {
+                case "scale": return ScaleStub.Run(args[1..]);
+                default:
+                    Console.Error.WriteLine("usage: DeviceStubs scale <options>");
+                    return 1;
+            }
+        }
+    }
+}
