@@ -10,8 +10,8 @@ var items = new[]
     new DibalItemModel { Code = 1001, DirectKey = 1, Price = 125000, Description = "Apple (red)", Weighed = true, Barcode = "2001001", CategoryId = 3 },
     new DibalItemModel { Code = 1002, DirectKey = 2, Price = 45000, Description = "Bread", Barcode = "2001002", CategoryId = 4 },
 };
-foreach (var result in await DibalProtocol.SendItemsAsRegistersAsync(new[] { scale }, items))
-    Console.WriteLine(result);
+foreach (var item in items)
+    Console.WriteLine($"item {item.Code}: {await DibalProtocol.SendAgmRegisterAsync(scale, DibalProtocol.BuildAgmRegister(item))}");
 
 var receiver = new DibalSalesReceiver();
 receiver.OnSaleReceived += sale => Console.WriteLine(
