@@ -25,16 +25,15 @@ public class PLUWriter {
     /// <summary>
     /// Writes all items as fixed records, five per 512-byte block. Slots with no item become blank
     /// records, so a record's position matches its memory slot. The list is expected to be sorted
-    /// by memory and to have no duplicate slots.
+    /// by memory and to have no duplicate slots. The file at path is created, or overwritten, only
+    /// when the list has items.
     /// </summary>
-    public static CommandResult WriteBinary(List<netPLU> pluList) {
+    public static CommandResult WriteBinary(List<netPLU> pluList, string path) {
         byte[] record;
         int index;
         CommandResult result;
 		int lastMemory = 0;
 		try {
-			var fileStream = new FileStream("", FileMode.Create);
-			var binaryWriter = new BinaryWriter(fileStream);
 			var buffer = new List<byte>();
 			var allPlus = new List<netPLU>();
 			var position = 0;
@@ -43,6 +42,8 @@ public class PLUWriter {
 			} else if (pluList.Count == 0) {
 				result = CommandResult.PLUListEmpty;
 			} else {
+				var fileStream = new FileStream(path, FileMode.Create);
+				var binaryWriter = new BinaryWriter(fileStream);
 				foreach (var netPLU in pluList) {
 					// Fills every slot between the previous item and this one with a blank record.
 					// For example, memories 2 then 5 give blanks for indexes 2 and 3.
