@@ -196,6 +196,11 @@ namespace WelvoLia.PCPOS.BehPardakht
             ERR_POS_INVALID_INPUT_ADDITIONALDATA = 132,			// اطلاعات اضافه فيريخ از سمت دستگاه
             ERR_POS_INVALID_MULTI_PAYMENT_AMOUNT = 133,			// مجموع مبالغ تراکنش چند پرداختي با مبلغ اصلي مغايرت دارد
             ERR_POS_UNCONFIRM_REC_DATA = 134,			// داده دريافتي از پوزفيزيکي تاييد نشده است
+            ERR_INVALID_RECIVE_DATA_LENGTH = 135,			// declared length of the reply differs from the bytes received
+            ERRR_INVALID_RECIVE_DATA_CRC = 136,			// the reply's CRC could not be calculated
+            ERR_BUY_CRCERROR = 137,			// the reply's CRC does not match its body
+            ERR_TRANSRESULT_INVALID_PSRVCODE = 138,			// the reply's processing code differs from the request's
+            ERR_POS_INVALID_VERSION = 139,			// the reply could not be parsed
             ERR_PC_INVALID_INPUT_MULTI_PAYMENT_REQUEST_LIST = 161,			// ليست چند پرداختي فريب است
             ERR_PC_INVALID_INPUT_MULTI_PAYMENT_AMOUNT = 162,			// مبلغ چند پرداختي فريب است
             ERR_PC_INVALID_INPUT_REFERENCE_NUMBER = 163,			// شماره رفرنس فريب

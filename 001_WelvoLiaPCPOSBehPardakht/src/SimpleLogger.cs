@@ -57,6 +57,7 @@ namespace WelvoLia.PCPOS.BehPardakht
             _append = append;
             DatetimeFormat = "yyyy-MM-dd HH:mm:ss.fff";
             logPathName = Path.Combine(Directory.GetCurrentDirectory(), "log");
+            logFileName = Path.Combine(logPathName, "pcpos.log");
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace WelvoLia.PCPOS.BehPardakht
             string TransTransactionDate = "0000000000";
             string TransTransactionTime = "00000";
             string TransPAN = "";
-            string TransPANEnd = "000000***0000";
+            string TransPANEnd = "0000";
             string TransTerminalNo = "00000000";
             string TransAccountNo = "00000000000000";
             string TransPcID = "00000000000000";
