@@ -13,6 +13,8 @@ namespace DeviceStubs
             switch (args.Length > 0 ? args[0] : string.Empty)
             {
                 case "scale": return ScaleStub.Run(args[1..]);
+                case "tlv-terminal": return TlvTerminalStub.Run(args[1..]);
+                case "json-terminal": return JsonTerminalStub.Run(args[1..]);
                 default:
                     Console.Error.WriteLine("usage: DeviceStubs scale <options>");
                     return 1;
