@@ -29,27 +29,8 @@ namespace DeviceStubs
             _limit = limit;
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
-            new Thread(AcceptLoop) { IsBackground = true }.Start();
-        }
-
-        private void AcceptLoop()
-        {
-            try
-            {
-                while (true)
-                {
-                    using var client = _listener.AcceptTcpClient();
-                    try
-                    {
-                        var stream = client.GetStream();
-                        var reply = JsonSerializer.SerializeToUtf8Bytes(Answer(ReadRequest(stream)));
-                        stream.Write(reply, 0, reply.Length);
-                    }
-                    catch (IOException) { }
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
+            new Thread(() => TlvTerminalStub.Serve(_listener, stream => JsonSerializer.SerializeToUtf8Bytes(Answer(ReadRequest(stream)))))
+                { IsBackground = true }.Start();
         }
 
         public void Dispose() => _listener.Stop();

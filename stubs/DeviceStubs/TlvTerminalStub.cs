@@ -32,20 +32,21 @@ namespace DeviceStubs
             _limit = limit;
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
-            new Thread(AcceptLoop) { IsBackground = true }.Start();
+            new Thread(() => Serve(_listener, stream => Answer(ReadFrame(stream)))) { IsBackground = true }.Start();
         }
 
-        private void AcceptLoop()
+        /// <summary>Answers each connection with the bytes answer makes from its stream, until the listener stops.</summary>
+        internal static void Serve(TcpListener listener, Func<Stream, byte[]> answer)
         {
             try
             {
                 while (true)
                 {
-                    using var client = _listener.AcceptTcpClient();
+                    using var client = listener.AcceptTcpClient();
                     try
                     {
                         var stream = client.GetStream();
-                        var reply = Answer(ReadFrame(stream));
+                        var reply = answer(stream);
                         stream.Write(reply, 0, reply.Length);
                     }
                     catch (IOException) { }
