@@ -44,8 +44,8 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
         {
             var blank = OneShotTerminal.Start(stream =>
             {
-                stream.Read(new byte[1024]);
-                stream.Write(Encoding.ASCII.GetBytes("\r\n\0"));
+                if (stream.Read(new byte[1024]) > 0)
+                    stream.Write(Encoding.ASCII.GetBytes("\r\n\0"));
             });
             var error = await Assert.ThrowsAsync<InvalidOperationException>(() =>
                 new NewMellatClient("127.0.0.1", blank, TimeSpan.FromSeconds(3)).PurchaseAsync(100, CancellationToken.None));
