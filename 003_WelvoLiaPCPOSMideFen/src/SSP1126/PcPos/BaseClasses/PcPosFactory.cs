@@ -292,20 +292,22 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 			_language = language;
 			_timeout = timeout;
 			_asyncType = asyncType;
-			if ( _network != null )
+			// The active connection is the one the last SetCom or SetLan made.
+			PcPos link = _network != null ? _network : _com;
+			if ( link != null )
 			{
-				_network.Initialization(_language, _timeout, _asyncType);
+				link.Initialization(_language, _timeout, _asyncType);
 				// Removing before adding keeps exactly one subscription per handler, so calling
 				// Initialization repeatedly does not make CardSwiped or PosResultReceived fire
 				// more than once per terminal event.
-				_network.SSPCardSwiped -= OnCardSwiped;
-				_network.SSPCardSwiped += OnCardSwiped;
-				_network.SSPPosResultReceived -= OnPosResultReceived;
-				_network.SSPPosResultReceived += OnPosResultReceived;
+				link.SSPCardSwiped -= OnCardSwiped;
+				link.SSPCardSwiped += OnCardSwiped;
+				link.SSPPosResultReceived -= OnPosResultReceived;
+				link.SSPPosResultReceived += OnPosResultReceived;
 
                 // The message is queued on the shared LogEvent and written by the log call below;
                 // "10000" is passed through unchanged as the log code.
-                ev.addMessage("Method : Initialization in network, Timeout : " + _timeout.ToString() +", Language : " +  _language.ToString() +", AsyncType : " + _asyncType.ToString());
+                ev.addMessage("Method : Initialization in " + _mediaType.ToString() + ", Timeout : " + _timeout.ToString() +", Language : " +  _language.ToString() +", AsyncType : " + _asyncType.ToString());
                 logListener.log(ev, "10000");
             }
 		}
@@ -785,10 +787,8 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 			{
 				_com = new SspCom(comPort, baudRate);
 				setComResponse = true;
-				// Initialization only acts when _network is set, and _network was cleared two
-				// lines above, so on the Com path this call stores the same language, timeout and
-				// async type again and wires no events. CardSwiped and PosResultReceived are
-				// therefore only raised for a network connection.
+				// Passes the stored language, timeout and async type to the new port, which opens its
+				// serial channel, and wires CardSwiped and PosResultReceived to it.
 				Initialization(_language, _timeout, _asyncType);
 				isSetComCalledForTheFirstTime = true;
 			}
@@ -998,8 +998,8 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 		/// </summary>
 		private void OnPosResultReceived ( PosResult posResult )
 		{
-            // Forwards results that arrive asynchronously from the connection, which is wired only
-            // through Initialization on the network path.
+            // Forwards results that arrive asynchronously from the connection, which Initialization
+            // wires on either path.
             if (PosResultReceived != null)
                 PosResultReceived(posResult);
 		}

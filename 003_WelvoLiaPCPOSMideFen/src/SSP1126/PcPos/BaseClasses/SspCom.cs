@@ -43,6 +43,13 @@ internal class SspCom : PcPos
         public override void Initialization(ResponseLanguage language, int timeout, AsyncType asyncType)
         {
             base.Initialization(language, timeout, asyncType);
+            if (ReInitialization)
+            {
+                Channel?.disconnect();
+                Channel = new SerialChannel(PortName, BaudRate, (ISOPackager)Pack, this.SepTimer);
+                this.Channel.SSPSerialDataReceived += this.SSPSerialResultReceived;
+                ReInitialization = false;
+            }
         }
         public void SetComPort(string comPort, int baudRate)
         {
