@@ -56,6 +56,12 @@ namespace WelvoLia.PCPOS.MideFen.MessageEngine
     {
         public static AsciiInterpreter INSTANCE = new AsciiInterpreter();
 
+        static AsciiInterpreter()
+        {
+            // Code page 1256 comes from the code-pages provider, which .NET does not register itself.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public AsciiInterpreter()
         {
         }

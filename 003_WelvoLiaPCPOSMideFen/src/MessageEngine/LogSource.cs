@@ -1,3 +1,5 @@
+using WelvoLia.PCPOS.MideFen.RenvolioLogger;
+
 namespace WelvoLia.PCPOS.MideFen.MessageEngine
 {
     /// <summary>
