@@ -61,19 +61,25 @@ namespace WelvoLia.PCPOS.MideFen.MessageEngine
             lock (sync)
             {
                 connect();
-                stream.Write(frame, 0, frame.Length);
-                stream.Flush();
-            }
-            if (timer != null)
-            {
-                timer.Stop();
-                timer.Start();
+                // Restarted before writing, so a quick reply that stops the timer is not undone.
+                timer?.Stop();
+                timer?.Start();
+                try
+                {
+                    stream.Write(frame, 0, frame.Length);
+                    stream.Flush();
+                }
+                catch (Exception)
+                {
+                    timer?.Stop();
+                    throw;
+                }
             }
         }
 
         /// <summary>
-        /// Runs until the link closes or a message cannot be read; then the link is closed, so the
-        /// next send opens it again.
+        /// Runs until the link closes; then the link is closed, so the next send opens it again. A
+        /// message that cannot be unpacked or handled is dropped and the next one is read.
         /// </summary>
         private void read(Stream s)
         {
@@ -85,9 +91,15 @@ namespace WelvoLia.PCPOS.MideFen.MessageEngine
                     s.ReadExactly(head);
                     byte[] body = new byte[head[0] << 8 | head[1]];
                     s.ReadExactly(body);
-                    PcPosMsg msg = packager.createISOMsg();
-                    packager.unpack(msg, body);
-                    SSPSerialDataReceived?.Invoke(msg);
+                    try
+                    {
+                        PcPosMsg msg = packager.createISOMsg();
+                        packager.unpack(msg, body);
+                        SSPSerialDataReceived?.Invoke(msg);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             catch (Exception)

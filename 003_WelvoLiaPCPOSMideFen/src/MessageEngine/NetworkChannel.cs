@@ -4,8 +4,8 @@ using System.Net.Sockets;
 namespace WelvoLia.PCPOS.MideFen.MessageEngine
 {
     /// <summary>
-    /// TCP link to the terminal at ip:port. With reInitialization the link is opened at once;
-    /// otherwise the first send opens it.
+    /// TCP link to the terminal at ip:port, opened by the first send (or connect). reInitialization
+    /// needs no action here: a new channel always opens a new link.
     /// </summary>
     public class NetworkChannel : FramedChannel
     {
@@ -18,8 +18,6 @@ namespace WelvoLia.PCPOS.MideFen.MessageEngine
         {
             this.ip = ip;
             this.port = port;
-            if (reInitialization)
-                connect();
         }
 
         protected override Stream open()
