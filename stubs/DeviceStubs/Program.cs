@@ -13,8 +13,9 @@ namespace DeviceStubs
             switch (args.Length > 0 ? args[0] : string.Empty)
             {
                 case "scale": return ScaleStub.Run(args[1..]);
+                case "midefen": return MideFenTerminalStub.Run(args[1..]);
                 default:
-                    Console.Error.WriteLine("usage: DeviceStubs scale <options>");
+                    Console.Error.WriteLine("usage: DeviceStubs scale|midefen <options>");
                     return 1;
             }
         }
