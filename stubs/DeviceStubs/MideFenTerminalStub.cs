@@ -319,7 +319,7 @@ namespace DeviceStubs
             {
                 Thread.Sleep(200);
                 while (stub.Requests.TryDequeue(out string code))
-                    Console.WriteLine("request " + code + " " + (Operations.TryGetValue(code ?? string.Empty, out string n) ? n.TrimEnd('*') : "(unknown)"));
+                    Console.WriteLine("request " + code + " " + (code == Dispose_ ? "PC side closing" : Operations.TryGetValue(code ?? string.Empty, out string n) ? n.TrimEnd('*') : "(unknown)"));
             }
         }
     }
