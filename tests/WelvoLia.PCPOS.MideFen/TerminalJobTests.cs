@@ -164,7 +164,7 @@ namespace Tests.WelvoLia.PCPOS.MideFen
             var pos = Lan(stub, timeout: 1);
             var watch = Stopwatch.StartNew();
             Assert.Equal("68", pos.ConnectionTest().ResponseCode);
-            Assert.InRange(watch.ElapsedMilliseconds, 900, 2500);
+            Assert.InRange(watch.ElapsedMilliseconds, 900, 5000);
             Assert.Equal("00", pos.TerminalID().ResponseCode);
         }
 

@@ -694,7 +694,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                 }
                 catch (Exception ex)
                 {
-                    ev.addMessage("exception occured in sending in PosStarterPurchase = " + ex.Message);
+                    ev.addMessage("exception occured in sending in PosStarterQR724Purchase = " + ex.Message);
                     logListener.log(ev, "10000");
 
                     SSPPosResult.ResponseDescription = ex.Message;
@@ -704,7 +704,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 
                 if (!string.IsNullOrEmpty(SSPPosResult.TerminalId))
                 {
-                    ev.addMessage("PosStarterPurchase is : " + SSPPosResult.ToString());
+                    ev.addMessage("PosStarterQR724Purchase is : " + SSPPosResult.ToString());
                     logListener.log(ev, "10000");
                 }
 
