@@ -15,8 +15,9 @@ namespace DeviceStubs
                 case "scale": return ScaleStub.Run(args[1..]);
                 case "tlv-terminal": return TlvTerminalStub.Run(args[1..]);
                 case "json-terminal": return JsonTerminalStub.Run(args[1..]);
+                case "midefen": return MideFenTerminalStub.Run(args[1..]);
                 default:
-                    Console.Error.WriteLine("usage: DeviceStubs scale <options>");
+                    Console.Error.WriteLine("usage: DeviceStubs tlv-terminal|json-terminal|midefen|scale <options>");
                     return 1;
             }
         }
