@@ -27,10 +27,7 @@ namespace DeviceStubs
         public JsonTerminalStub(int port, decimal limit)
         {
             _limit = limit;
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            new Thread(() => TlvTerminalStub.Serve(_listener, stream => JsonSerializer.SerializeToUtf8Bytes(Answer(ReadRequest(stream)))))
-                { IsBackground = true }.Start();
+            _listener = LoopbackServer.Start(port, stream => JsonSerializer.SerializeToUtf8Bytes(Answer(ReadRequest(stream))));
         }
 
         public void Dispose() => _listener.Stop();

@@ -22,7 +22,6 @@ namespace DeviceStubs
         public const int AgmRecordLength = 128;
 
         private readonly TcpListener _listener;
-        private readonly Thread _thread;
 
         public ConcurrentQueue<string> Records { get; } = new ConcurrentQueue<string>();
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
@@ -30,29 +29,13 @@ namespace DeviceStubs
         /// <summary>Listens on 127.0.0.1 (port 0 takes a free one) and answers each AGM record.</summary>
         public ScaleStub(int port)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            _thread = new Thread(AcceptLoop) { IsBackground = true };
-            _thread.Start();
-        }
-
-        private void AcceptLoop()
-        {
-            try
+            _listener = LoopbackServer.Start(port, stream =>
             {
-                while (true)
-                {
-                    using var client = _listener.AcceptTcpClient();
-                    using var reader = new StreamReader(client.GetStream(), Encoding.ASCII);
-                    var line = reader.ReadLine() ?? string.Empty;
-                    var ok = line.StartsWith("AGM") && line.Length == AgmRecordLength;
-                    if (ok) Records.Enqueue(line);
-                    var answer = Encoding.ASCII.GetBytes(ok ? "OK" : "ERROR");
-                    client.GetStream().Write(answer, 0, answer.Length);
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
+                var line = new StreamReader(stream, Encoding.ASCII, false, 1024, leaveOpen: true).ReadLine() ?? string.Empty;
+                var ok = line.StartsWith("AGM") && line.Length == AgmRecordLength;
+                if (ok) Records.Enqueue(line);
+                return Encoding.ASCII.GetBytes(ok ? "OK" : "ERROR");
+            });
         }
 
         public void Dispose() => _listener.Stop();

@@ -30,30 +30,7 @@ namespace DeviceStubs
         public TlvTerminalStub(int port, long limit)
         {
             _limit = limit;
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            new Thread(() => Serve(_listener, stream => Answer(ReadFrame(stream)))) { IsBackground = true }.Start();
-        }
-
-        /// <summary>Answers each connection with the bytes answer makes from its stream, until the listener stops.</summary>
-        internal static void Serve(TcpListener listener, Func<Stream, byte[]> answer)
-        {
-            try
-            {
-                while (true)
-                {
-                    using var client = listener.AcceptTcpClient();
-                    try
-                    {
-                        var stream = client.GetStream();
-                        var reply = answer(stream);
-                        stream.Write(reply, 0, reply.Length);
-                    }
-                    catch (IOException) { }
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
+            _listener = LoopbackServer.Start(port, stream => Answer(ReadFrame(stream)));
         }
 
         public void Dispose() => _listener.Stop();

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using DeviceStubs;
@@ -12,15 +10,6 @@ namespace Tests.DibalM525
 {
     public class ScaleLinkTests
     {
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public async Task SendsOneAgmRecordPerItemAndSucceedsOnOk()
         {
@@ -56,7 +45,7 @@ namespace Tests.DibalM525
             Assert.Equal("ERROR", refused.Response);
             Assert.Null(refused.Exception);
 
-            var down = await DibalProtocol.SendAgmRegisterAsync(new DibalScaleEndpoint("127.0.0.1", FreePort()), "AGM", 2000);
+            var down = await DibalProtocol.SendAgmRegisterAsync(new DibalScaleEndpoint("127.0.0.1", TestPorts.FreePort()), "AGM", 2000);
             Assert.False(down.Success);
             Assert.NotNull(down.Exception);
         }
@@ -64,7 +53,7 @@ namespace Tests.DibalM525
         [Fact]
         public void ReceiverRaisesOneSalePerRecordAndParsesEveryField()
         {
-            var port = FreePort();
+            var port = TestPorts.FreePort();
             var receiver = new DibalSalesReceiver();
             var sales = new System.Collections.Concurrent.ConcurrentQueue<Register_LY>();
             receiver.OnSaleReceived += sales.Enqueue;

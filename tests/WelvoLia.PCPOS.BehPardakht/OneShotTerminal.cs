@@ -35,14 +35,5 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
             stream.ReadExactly(header);
             stream.ReadExactly(new byte[int.Parse(Encoding.ASCII.GetString(header)) - 4]);
         }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
     }
 }

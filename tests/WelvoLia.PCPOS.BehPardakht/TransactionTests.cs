@@ -53,7 +53,7 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
             Assert.Equal((int)Result.return_codes.ERR_PC_PREPARE_TLV_MSG_FAILED, transaction.Purchase("127.0.0.1", 5000, 100, new string('P', 256), 3000).ReturnCode);
 
             Assert.Equal((int)Result.return_codes.ERR_PC_TCP_SOCKET_FAILED,
-                transaction.Purchase("127.0.0.1", OneShotTerminal.FreePort(), 100, "PC7", 3000).ReturnCode);
+                transaction.Purchase("127.0.0.1", TestPorts.FreePort(), 100, "PC7", 3000).ReturnCode);
             var closes = OneShotTerminal.Start(OneShotTerminal.ReadFrame);
             Assert.Equal((int)Result.return_codes.ERR_PC_TCP_SOCKET_RECEIVED_MSG_FAILED,
                 transaction.Purchase("127.0.0.1", closes, 100, "PC7", 3000).ReturnCode);
