@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Configuration.Install;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Security.AccessControl;

@@ -202,7 +202,7 @@ namespace WelvoLia.PCPOS.Belrotor
                 catch (Exception ex)
                 {
                     Utility.LogPcPos(ex);
-                    return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.Data, PcPosStatusCode = 0 };
+                    return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = 0 };
                 }
 
                 // The Inm frame uses the Belrotor version and the request below uses BelrotorV2.

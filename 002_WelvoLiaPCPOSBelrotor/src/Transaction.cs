@@ -324,7 +324,7 @@ namespace WelvoLia.PCPOS.Belrotor
 
         /// <summary>
         /// Null or empty input sends an empty advertisement. Otherwise the text starts with the
-        /// pair count, followed by each key prefixed by its length.
+        /// pair count, followed by each key and each value prefixed by its length.
         /// </summary>
         internal Transaction SetAdvertisement(List<KeyValuePair<string, string>> AdvertisementData)
         {
@@ -338,7 +338,7 @@ namespace WelvoLia.PCPOS.Belrotor
 
                 foreach (KeyValuePair<string, string> item in AdvertisementData)
                 {
-                    _advertisementData += string.Format("{0}{1}{2}{3}", item.Key.Length, item.Key, item.Value.ToString(), item.Value);
+                    _advertisementData += string.Format("{0}{1}{2}{3}", item.Key.Length, item.Key, item.Value.Length, item.Value);
                 }
                 AdvertisementText = AdvertisementData.Count.ToString() + _advertisementData;
             }
@@ -718,7 +718,7 @@ namespace WelvoLia.PCPOS.Belrotor
                 if (string.IsNullOrEmpty(payId))
                     throw new PcPosBadInputException(BelrotorErrorCodes.InvalidPayId);
                 if (!Regex.IsMatch(payId, @"^\d+$"))
-                    throw new PcPosBadInputException(PcPosActivity.ResourceSet.GetString("InvalidPayIdException"), BelrotorErrorCodes.InvalidBillId);
+                    throw new PcPosBadInputException(PcPosActivity.ResourceSet.GetString("InvalidPayIdException"), BelrotorErrorCodes.InvalidPayId);
             }
             //*******************************************
             if (Config.GetValue<bool>(type, ConfigValueName.IsSaleIdRequired))

@@ -13,6 +13,7 @@ namespace DeviceStubs
             switch (args.Length > 0 ? args[0] : string.Empty)
             {
                 case "scale": return ScaleStub.Run(args[1..]);
+                case "pcpos-announce": return PcPosAnnouncerStub.Run(args[1..]);
                 default:
                     Console.Error.WriteLine("usage: DeviceStubs scale <options>");
                     return 1;
