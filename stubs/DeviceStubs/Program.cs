@@ -14,6 +14,8 @@ namespace DeviceStubs
             {
                 case "scale": return ScaleStub.Run(args[1..]);
                 case "pcpos-announce": return PcPosAnnouncerStub.Run(args[1..]);
+                case "pcpos-terminal": return PcPosTerminalStub.Run(args[1..]);
+                case "iban-service": return PcPosIbanServiceStub.Run(args[1..]);
                 default:
                     Console.Error.WriteLine("usage: DeviceStubs scale <options>");
                     return 1;
