@@ -20,27 +20,25 @@ namespace DeviceStubs
     public sealed class PcPosAnnouncerStub : IDisposable
     {
         private readonly UdpClient _client = new UdpClient();
-        private readonly Timer _timer;
+        private readonly ManualResetEventSlim _stop = new ManualResetEventSlim();
 
         /// <summary>Sends every announcement to 127.0.0.1:port, again every intervalMs, until disposed.</summary>
         public PcPosAnnouncerStub(int port, IReadOnlyList<PcPosAnnouncement> devices, int intervalMs)
         {
             var target = new IPEndPoint(IPAddress.Loopback, port);
             var datagrams = devices.Select(d => Encoding.UTF8.GetBytes(d.Text)).ToList();
-            _timer = new Timer(_ =>
+            // Its own thread, not a timer: a busy thread pool would hold the announcements back.
+            new Thread(() =>
             {
-                lock (_client)
+                do
                 {
                     foreach (var datagram in datagrams) _client.Send(datagram, datagram.Length, target);
-                }
-            }, null, 0, intervalMs);
+                } while (!_stop.Wait(intervalMs));
+                _client.Dispose();
+            }) { IsBackground = true }.Start();
         }
 
-        public void Dispose()
-        {
-            _timer.Dispose();
-            lock (_client) _client.Dispose();
-        }
+        public void Dispose() => _stop.Set();
 
         /// <summary>pcpos-announce &lt;port&gt; &lt;header,ip,merchantId,merchantName,port,terminalId,brandModel&gt;...: announces once a second.</summary>
         public static int Run(string[] args)

@@ -27,13 +27,10 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
 
         private static List<PosDevice> Search(Func<PcPosDiscovery, int, List<PosDevice>> search)
         {
-            // A search closes its socket itself once done, under its pending receive; disposing the
-            // search too races with that, and a search started at once may then hear nothing.
+            // A search closes its socket itself once done; disposing it too would race with that.
             var port = FreeUdpPort();
             using var announcer = new PcPosAnnouncerStub(port, Devices, 100);
-            var devices = search(new PcPosDiscovery(), port);
-            Thread.Sleep(400);
-            return devices;
+            return search(new PcPosDiscovery(), port);
         }
 
         [Fact]
