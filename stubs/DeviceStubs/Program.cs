@@ -16,8 +16,11 @@ namespace DeviceStubs
                 case "tlv-terminal": return TlvTerminalStub.Run(args[1..]);
                 case "json-terminal": return JsonTerminalStub.Run(args[1..]);
                 case "midefen": return MideFenTerminalStub.Run(args[1..]);
+                case "pcpos-announce": return PcPosAnnouncerStub.Run(args[1..]);
+                case "pcpos-terminal": return PcPosTerminalStub.Run(args[1..]);
+                case "iban-service": return PcPosIbanServiceStub.Run(args[1..]);
                 default:
-                    Console.Error.WriteLine("usage: DeviceStubs tlv-terminal|json-terminal|midefen|scale <options>");
+                    Console.Error.WriteLine("usage: DeviceStubs tlv-terminal|json-terminal|pcpos-announce|pcpos-terminal|iban-service|midefen|scale <options>");
                     return 1;
             }
         }
