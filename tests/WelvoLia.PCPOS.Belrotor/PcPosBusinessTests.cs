@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DeviceStubs;
 using WelvoLia.PCPOS.Belrotor;
 using Xunit;
@@ -23,11 +21,7 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
         public TerminalFixture()
         {
             Terminal = new PcPosTerminalStub(Pty.B, DeclineAbove);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            IbanService = new PcPosIbanServiceStub(port, new Dictionary<string, int> { [Iban1] = 7, [Iban2] = 12 });
+            IbanService = new PcPosIbanServiceStub(TestPorts.FreePort(), new Dictionary<string, int> { [Iban1] = 7, [Iban2] = 12 });
         }
 
         public void Dispose()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using DeviceStubs;
@@ -187,25 +186,14 @@ namespace Tests.WelvoLia.PCPOS.MideFen
         [Fact]
         public void PurchaseWorksOverTheSerialLink()
         {
-            var folder = Directory.CreateTempSubdirectory("midefen-pty").FullName;
-            string pc = Path.Combine(folder, "pc"), terminal = Path.Combine(folder, "terminal");
-            using var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={pc} pty,raw,echo=0,link={terminal}") { RedirectStandardError = true });
-            try
-            {
-                for (int i = 0; i < 100 && !(File.Exists(pc) && File.Exists(terminal)); i++) Thread.Sleep(20);
-                using var stub = new MideFenTerminalStub(0, serialPath: terminal);
-                var pos = new PcPosFactory();
-                pos.Initialization(ResponseLanguage.English, 3, AsyncType.Sync);
-                Assert.True(pos.SetCom(pc));
-                Approved(pos.PcStarterPurchase("150000", null, "", ""), 150000);
-                Assert.Equal(TransactionType.Purchase, pos.GetTransactionType());
-                pos.Dispose();
-            }
-            finally
-            {
-                socat.Kill();
-                Directory.Delete(folder, true);
-            }
+            using var pty = new PtyPair();
+            using var stub = new MideFenTerminalStub(0, serialPath: pty.B);
+            var pos = new PcPosFactory();
+            pos.Initialization(ResponseLanguage.English, 3, AsyncType.Sync);
+            Assert.True(pos.SetCom(pty.A));
+            Approved(pos.PcStarterPurchase("150000", null, "", ""), 150000);
+            Assert.Equal(TransactionType.Purchase, pos.GetTransactionType());
+            pos.Dispose();
         }
     }
 }

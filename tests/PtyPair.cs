@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
-namespace Tests.WelvoLia.PCPOS.Belrotor
+namespace Tests
 {
     /// <summary>A pseudo-terminal pair made by socat, with links A and B in a temp folder; Dispose kills socat.</summary>
     public sealed class PtyPair : IDisposable
