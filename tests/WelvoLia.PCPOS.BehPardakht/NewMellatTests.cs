@@ -51,7 +51,7 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
                 new NewMellatClient("127.0.0.1", blank, TimeSpan.FromSeconds(3)).PurchaseAsync(100, CancellationToken.None));
             Assert.StartsWith("Empty response", error.Message);
 
-            var silent = OneShotTerminal.Start(stream => Thread.Sleep(1500));
+            var silent = OneShotTerminal.Start(OneShotTerminal.Silent);
             await Assert.ThrowsAsync<TimeoutException>(() =>
                 new NewMellatClient("127.0.0.1", silent, TimeSpan.FromMilliseconds(300)).PurchaseAsync(100, CancellationToken.None));
         }

@@ -28,6 +28,16 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
+        /// <summary>
+        /// A terminal that never answers: reads until the client gives up and closes, so the client's
+        /// own timeout decides the outcome however slow the machine (at most ten seconds).
+        /// </summary>
+        public static void Silent(NetworkStream stream)
+        {
+            stream.ReadTimeout = 10000;
+            stream.CopyTo(Stream.Null);
+        }
+
         /// <summary>Reads one request frame whole, by the length in its first four digits.</summary>
         public static void ReadFrame(Stream stream)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using DeviceStubs;
 using WelvoLia.PCPOS.BehPardakht;
 using Xunit;
@@ -57,7 +56,7 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
             var closes = OneShotTerminal.Start(OneShotTerminal.ReadFrame);
             Assert.Equal((int)Result.return_codes.ERR_PC_TCP_SOCKET_RECEIVED_MSG_FAILED,
                 transaction.Purchase("127.0.0.1", closes, 100, "PC7", 3000).ReturnCode);
-            var silent = OneShotTerminal.Start(stream => Thread.Sleep(1500));
+            var silent = OneShotTerminal.Start(OneShotTerminal.Silent);
             Assert.Equal((int)Result.return_codes.ERR_PC_TCP_SOCKET_RECEIVED_MSG_FAILED,
                 transaction.Purchase("127.0.0.1", silent, 100, "PC7", 300).ReturnCode);
         }
