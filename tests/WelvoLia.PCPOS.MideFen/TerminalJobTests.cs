@@ -124,13 +124,15 @@ namespace Tests.WelvoLia.PCPOS.MideFen
             var report = pos.GetReport(ReportAction.Purchase, ReportFilterType.ByDate, "14050101", "14050130", "", "", "", "");
             Assert.Equal("350000", report.ReqAmount);
             Assert.Equal("250000", report.PurchaseTypesDictionary[bought.SerialId]);
-            Assert.Equal("Balance", pos.GetAuthorizedOperations().PurchaseTypesDictionary["110000"]);
             Assert.Equal(bought.SerialId, pos.Inquiry(bought.RRN).SerialId);
             Assert.Equal("08", pos.Inquiry("000000000000").ResponseCode);
 
             Approved(pos.PaymentServiceRequest(), MideFenTerminalStub.TerminalAmount);
             var service = Approved(pos.PaymentServiceSendAmount("7000", null, "", ""), 7000);
+            // The reprint follows another request, and waits for its own reply, as does the request after it.
+            Assert.Null(pos.Balance().RRN);
             Assert.Equal(service.RRN, pos.PrintLastReciept().RRN);
+            Assert.Equal("Balance", pos.GetAuthorizedOperations().PurchaseTypesDictionary["110000"]);
         }
 
         [Fact]

@@ -123,10 +123,15 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                 EndOfTransaction();
         }
 
+        /// <summary>
+        /// The reply is used up with the transaction, so the next request waits for its own even when
+        /// it skips TransactionInitialization (the reprint).
+        /// </summary>
         internal void EndOfTransaction()
         {
             SepTimer.Stop();
             SSPMsgState = MsgState.End;
+            DataReceived = false;
         }
 
         /// <summary>
