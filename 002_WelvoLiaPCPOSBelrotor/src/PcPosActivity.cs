@@ -12,16 +12,12 @@ namespace WelvoLia.PCPOS.Belrotor
         bool HasTimeoutError { get; }
         void Connect();
         void Disconnect();
-        /// <summary>Drops what has arrived and not been read.</summary>
-        void ClearBuffer();
         /// <summary>Waits for the next frame, without its LF; empty on timeout.</summary>
         byte[] Receive();
-        /// <summary>Waits the given milliseconds for the next frame.</summary>
-        byte[] Receive(int timeout);
         /// <summary>Sends the frame of the message.</summary>
         void Send(PcPosBaseMessage message);
-        /// <summary>Sets the time to wait for the terminal.</summary>
-        void SetTimeout(int? timeout);
+        /// <summary>Disconnects and wakes a waiting Receive, which then returns empty.</summary>
+        void CancelReceive();
     }
 
     internal static class PcPosActivity
@@ -78,6 +74,16 @@ namespace WelvoLia.PCPOS.Belrotor
             {
                 PcPosStatusCode = (int)PcPosStatusCodes.UnsuccessfulTransaction;
             }
+        }
+
+        /// <summary>
+        /// Stops the exchange from another thread: a waiting Receive returns at once, and no closing
+        /// Ack or Nack is sent.
+        /// </summary>
+        internal void Cancel()
+        {
+            IsCanceled = true;
+            Modem.CancelReceive();
         }
 
         internal abstract T Deserialize(byte[] buffer);

@@ -15,6 +15,7 @@ namespace WelvoLia.PCPOS.Belrotor
         private readonly DeviceType _deviceType;
         private readonly string _portName;
         private readonly int? _timeout;
+        private volatile Action _cancelRunning;
 
         public PcPosBusiness(DeviceType deviceType, string portName, int? timeout = 5000)
         {
@@ -79,11 +80,11 @@ namespace WelvoLia.PCPOS.Belrotor
         }
 
         /// <summary>
-        /// The last count transactions of the terminal's log.
+        /// The last count transactions of the terminal's log; the order id comes back on the result.
         /// </summary>
-        public PosReportResult Report(int count, ReportTransactionType transactionType)
+        public PosReportResult Report(int count, ReportTransactionType transactionType, string orderId = null)
         {
-            return new ReportV2(NewModem()).SetReportParam(count, transactionType).Start(NewSerialNo());
+            return Start(new ReportV2(NewModem()).SetReportParam(count, transactionType).SetOrderId(orderId));
         }
 
         /// <summary>
@@ -92,12 +93,27 @@ namespace WelvoLia.PCPOS.Belrotor
         public PosReportResult Search(Dictionary<SearchParam, string> filters)
         {
             var searchData = filters.ToDictionary(filter => filter.Key, filter => new TLV(filter.Value, "D2"));
-            return new Search(NewModem()).SetSearchData(searchData).Start(NewSerialNo());
+            return Start(new Search(NewModem()).SetSearchData(searchData));
+        }
+
+        /// <summary>
+        /// Cancels the exchange running now, from another thread: its call returns at once,
+        /// unsuccessful.
+        /// </summary>
+        public void Cancel()
+        {
+            _cancelRunning?.Invoke();
         }
 
         private PosResult Run(Func<Transaction, Transaction> setUp)
         {
-            return setUp(new Transaction(NewModem(), DllVersion)).Start(NewSerialNo());
+            return Start(setUp(new Transaction(NewModem(), DllVersion)));
+        }
+
+        private T Start<T>(PcPosActivity<T> activity)
+        {
+            _cancelRunning = activity.Cancel;
+            return activity.Start(NewSerialNo());
         }
 
         private SerialModem NewModem()

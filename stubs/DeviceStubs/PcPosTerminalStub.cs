@@ -130,11 +130,14 @@ namespace DeviceStubs
         private string Record(PcPosSale s) => s.ProcessingCode[^2..] + s.Amount.ToString("000000000000") + s.TransactionNo.ToString("000000")
             + s.Time.ToString("yyyyMMddHHmmss") + CardNo[..6] + "**" + CardNo[^4..] + s.Rrn + s.ResponseCode + s.OrderId.Length.ToString("00") + s.OrderId;
 
-        /// <summary>Data length, the length of the details (3 digits, so at most 999), then the details.</summary>
+        /// <summary>
+        /// Data length, the length of the details (3 digits, so at most 999), then the details; when
+        /// they do not fit, the newest records are kept.
+        /// </summary>
         private static string Details(IEnumerable<string> records)
         {
             var details = "";
-            foreach (var record in records.TakeWhile(r => details.Length + r.Length <= 999)) details += record;
+            foreach (var record in records.Reverse().TakeWhile(r => details.Length + r.Length <= 999)) details = record + details;
             return (details.Length + 3).ToString("0000") + details.Length.ToString("000") + details;
         }
 

@@ -32,6 +32,7 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
         }
     }
 
+    [Collection(PcPosSettings.Collection)]
     public class PcPosBusinessTests : IClassFixture<TerminalFixture>
     {
         private readonly TerminalFixture _fixture;
@@ -97,6 +98,18 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
         }
 
         [Fact]
+        public void GovernmentPaymentTakesOneSaleIdWhenTheSettingsSaySo()
+        {
+            PcPosSettings.With("Government", "IsMultiSaleId", false, () =>
+            {
+                AssertApproved(_business.SaleBySaleId(250_000, "G-1", "123456", ProcessingCode.Government), "250000", "000002");
+                Assert.Equal("123456", LastRequest["SaleId"]);
+                var refused = _business.SaleBySaleId(250_000, "G-2", "12a456", ProcessingCode.Government);
+                Assert.Equal(((int)BelrotorErrorCodes.InvalidSaleOrInquiryId).ToString(), refused.ResponseCode);
+            });
+        }
+
+        [Fact]
         public void FixedDutySaleSendsItsFields()
         {
             AssertApproved(_business.FixedDutySale(30_000, "ORD-5", 12, 345, 2), "30000", "000004");
@@ -134,8 +147,8 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
             _business.Sale(15_000, "REP-1");
             _business.Sale(TerminalFixture.DeclineAbove + 5, "REP-2");
 
-            var report = _business.Report(2, ReportTransactionType.All);
-            Assert.Equal((int)PcPosStatusCodes.Successful, report.PcPosStatusCode);
+            var report = _business.Report(2, ReportTransactionType.All, "REP-3");
+            Assert.Equal(((int)PcPosStatusCodes.Successful, "REP-3"), (report.PcPosStatusCode, report.OrderId));
             Assert.Equal(new[] { ("REP-1", "000000015000", "00"), ("REP-2", (TerminalFixture.DeclineAbove + 5).ToString("000000000000"), "51") },
                 report.Reports.Select(r => (r.OrderId, r.Amount, r.ResponseCode)));
             Assert.Equal("603799**7890", report.Reports[0].CardNo);

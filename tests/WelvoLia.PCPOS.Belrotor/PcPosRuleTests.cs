@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using WelvoLia.PCPOS.Belrotor;
 using Xunit;
 
 namespace Tests.WelvoLia.PCPOS.Belrotor
 {
+    [Collection(PcPosSettings.Collection)]
     public class PcPosRuleTests
     {
         // A port that cannot be opened: a check that is passed goes on to the port and does not end refused.
@@ -37,8 +40,6 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
             AssertRefused(BelrotorErrorCodes.InvalidPayId, _noPort.BillPayment(10_000, "ORD", "123", "12a"));
             AssertRefused(BelrotorErrorCodes.SaleOrInquiryIdLengthMaxExceed, _noPort.SaleBySaleId(10_000, "ORD", new string('1', 41), ProcessingCode.Normal));
             AssertRefused(BelrotorErrorCodes.InvalidSaleOrInquiryId, _noPort.SaleBySaleId(10_000, "ORD", "12-34", ProcessingCode.Normal));
-            // Government payments take vouchers only.
-            AssertRefused(BelrotorErrorCodes.InvalidSaleOrInquiryId, _noPort.SaleBySaleId(10_000, "ORD", "1234", ProcessingCode.Government));
         }
 
         [Fact]
@@ -97,6 +98,21 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
             Assert.Null(sale.ResponseCode);
             // the link waits at least five seconds, whatever is asked
             Assert.InRange(watch.ElapsedMilliseconds, 5000, 9000);
+        }
+
+        [Fact]
+        public void CancelEndsASaleThatWaitsForTheTerminal()
+        {
+            using var pty = new PtyPair();
+            var business = new PcPosBusiness(DeviceType.Other, pty.A, 60_000);
+            var watch = Stopwatch.StartNew();
+            var sale = Task.Run(() => business.Sale(10_000, "ORD"));
+            Thread.Sleep(1000);
+            business.Cancel();
+
+            Assert.True(sale.Wait(10_000));
+            Assert.Equal((int)PcPosStatusCodes.UnsuccessfulTransaction, sale.Result.PcPosStatusCode);
+            Assert.InRange(watch.ElapsedMilliseconds, 1000, 10_000);
         }
     }
 }

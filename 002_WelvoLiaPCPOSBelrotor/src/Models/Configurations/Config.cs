@@ -1,5 +1,5 @@
-using System;
-using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace WelvoLia.PCPOS.Belrotor.Models.Configurations
 {
@@ -26,40 +26,19 @@ namespace WelvoLia.PCPOS.Belrotor.Models.Configurations
     }
 
     /// <summary>
-    /// The checks each scenario applies before a transaction is sent. A sale needs an order id; a
-    /// bill its bill and pay ids; a government payment its vouchers (at most MaxSaleId); the
-    /// inquiry scenario carries multi-account sales, with at most MaxIban accounts.
+    /// The checks each scenario applies before a transaction is sent, read from pcposconfig.json
+    /// beside the assembly each time a value is asked, so an installation changes them by editing
+    /// the file. A sale needs an order id; a bill its bill and pay ids; a government payment its
+    /// vouchers (at most MaxSaleId), or one sale id when its IsMultiSaleId is off; the inquiry
+    /// scenario carries multi-account sales, with at most MaxIban accounts.
     /// </summary>
     internal static class Config
     {
-        private static readonly Dictionary<TransactionScenario, Dictionary<ConfigValueName, object>> Values = new Dictionary<TransactionScenario, Dictionary<ConfigValueName, object>>()
-        {
-            [TransactionScenario.Sale] = Scenario(orderId: true, billAndPayId: false, saleId: false, multiAccount: false),
-            [TransactionScenario.Bill] = Scenario(orderId: false, billAndPayId: true, saleId: false, multiAccount: false),
-            [TransactionScenario.Government] = Scenario(orderId: false, billAndPayId: false, saleId: true, multiAccount: false),
-            [TransactionScenario.Inquiry] = Scenario(orderId: false, billAndPayId: false, saleId: false, multiAccount: true),
-        };
+        private static readonly string FilePath = Path.Combine(Path.GetDirectoryName(typeof(Config).Assembly.Location), "pcposconfig.json");
 
         internal static T GetValue<T>(TransactionScenario scenario, ConfigValueName name)
         {
-            return (T)Convert.ChangeType(Values[scenario][name], typeof(T));
-        }
-
-        private static Dictionary<ConfigValueName, object> Scenario(bool orderId, bool billAndPayId, bool saleId, bool multiAccount)
-        {
-            return new Dictionary<ConfigValueName, object>()
-            {
-                [ConfigValueName.IsAmountRequired] = true,
-                [ConfigValueName.MinAmount] = 1000,
-                [ConfigValueName.IsOrderIdRequired] = orderId,
-                [ConfigValueName.IsBillIdRequired] = billAndPayId,
-                [ConfigValueName.IsPayIdRequired] = billAndPayId,
-                [ConfigValueName.IsSaleIdRequired] = saleId,
-                [ConfigValueName.IsMultiSaleId] = saleId,
-                [ConfigValueName.MaxSaleId] = 10,
-                [ConfigValueName.IsMultiAccount] = multiAccount,
-                [ConfigValueName.MaxIban] = 10,
-            };
+            return JObject.Parse(File.ReadAllText(FilePath))[scenario.ToString()][name.ToString()].ToObject<T>();
         }
     }
 }
