@@ -39,6 +39,8 @@ namespace DeviceStubs
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            // Stopped before this thread first reached AcceptTcpClient.
+            catch (InvalidOperationException) { }
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using WelvoLia.PCPOS.Belrotor;
 using Xunit;
@@ -101,17 +100,16 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
         }
 
         [Fact]
-        public void CancelEndsASaleThatWaitsForTheTerminal()
+        public async Task CancelEndsASaleThatWaitsForTheTerminal()
         {
             using var pty = new PtyPair();
             var business = new PcPosBusiness(DeviceType.Other, pty.A, 60_000);
             var watch = Stopwatch.StartNew();
             var sale = Task.Run(() => business.Sale(10_000, "ORD"));
-            Thread.Sleep(1000);
+            await Task.Delay(1000);
             business.Cancel();
 
-            Assert.True(sale.Wait(10_000));
-            Assert.Equal((int)PcPosStatusCodes.UnsuccessfulTransaction, sale.Result.PcPosStatusCode);
+            Assert.Equal((int)PcPosStatusCodes.UnsuccessfulTransaction, (await sale.WaitAsync(TimeSpan.FromSeconds(10))).PcPosStatusCode);
             Assert.InRange(watch.ElapsedMilliseconds, 1000, 10_000);
         }
     }
