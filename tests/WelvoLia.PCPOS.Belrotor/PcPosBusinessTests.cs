@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using DeviceStubs;
 using WelvoLia.PCPOS.Belrotor;
+using WelvoLia.PCPOS.Belrotor.Models.Configurations;
 using Xunit;
 
 namespace Tests.WelvoLia.PCPOS.Belrotor
@@ -100,7 +101,7 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
         [Fact]
         public void GovernmentPaymentTakesOneSaleIdWhenTheSettingsSaySo()
         {
-            PcPosSettings.With("Government", "IsMultiSaleId", false, () =>
+            PcPosSettings.With(TransactionScenario.Government, ConfigValueName.IsMultiSaleId, false, () =>
             {
                 AssertApproved(_business.SaleBySaleId(250_000, "G-1", "123456", ProcessingCode.Government), "250000", "000002");
                 Assert.Equal("123456", LastRequest["SaleId"]);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
+using WelvoLia.PCPOS.Belrotor.Models.Configurations;
 using Xunit;
 
 namespace Tests.WelvoLia.PCPOS.Belrotor
@@ -13,17 +14,16 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
     public static class PcPosSettings
     {
         public const string Collection = "PcPos settings";
-        private static readonly string FilePath = Path.Combine(AppContext.BaseDirectory, "pcposconfig.json");
 
         /// <summary>Runs the action with one value of one scenario changed, then puts the file back.</summary>
-        public static void With(string scenario, string name, bool value, Action action)
+        public static void With(TransactionScenario scenario, ConfigValueName name, bool value, Action action)
         {
-            var shipped = File.ReadAllText(FilePath);
+            var shipped = File.ReadAllText(Config.FilePath);
             var settings = JsonNode.Parse(shipped)!;
-            settings[scenario]![name] = value;
-            File.WriteAllText(FilePath, settings.ToJsonString());
+            settings[scenario.ToString()]![name.ToString()] = value;
+            File.WriteAllText(Config.FilePath, settings.ToJsonString());
             try { action(); }
-            finally { File.WriteAllText(FilePath, shipped); }
+            finally { File.WriteAllText(Config.FilePath, shipped); }
         }
     }
 }

@@ -34,7 +34,7 @@ namespace WelvoLia.PCPOS.Belrotor.Models.Configurations
     /// </summary>
     internal static class Config
     {
-        private static readonly string FilePath = Path.Combine(Path.GetDirectoryName(typeof(Config).Assembly.Location), "pcposconfig.json");
+        internal static readonly string FilePath = Path.Combine(Path.GetDirectoryName(typeof(Config).Assembly.Location), "pcposconfig.json");
 
         internal static T GetValue<T>(TransactionScenario scenario, ConfigValueName name)
         {
