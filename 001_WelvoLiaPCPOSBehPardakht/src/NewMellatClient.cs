@@ -120,8 +120,8 @@ namespace WelvoLia.PCPOS.BehPardakht
         }
 
         /// <summary>
-        /// Reads until a read returns zero or no more bytes are buffered right now, so a reply
-        /// split across a pause may be cut short.
+        /// Reads until a read returns zero, or the bytes so far hold one whole JSON value and no
+        /// more are buffered right now, so a reply split across a pause is read whole.
         /// </summary>
         private async Task<byte[]> ReadResponseAsync(NetworkStream stream, CancellationToken token)
         {
@@ -152,7 +152,7 @@ namespace WelvoLia.PCPOS.BehPardakht
 
                 ms.Write(buffer, 0, bytesRead);
             }
-            while (stream.DataAvailable);
+            while (stream.DataAvailable || !HoldsWholeJson(ms));
 
             // A connection closed before any byte arrives is reported as an error rather than
             // returned as an empty array.
@@ -162,6 +162,23 @@ namespace WelvoLia.PCPOS.BehPardakht
             }
 
             return ms.ToArray();
+        }
+
+        /// <summary>
+        /// True once the bytes begin with one whole JSON value, or with something that is no JSON
+        /// at all (the parse then reports it); bytes after the value are not looked at.
+        /// </summary>
+        private static bool HoldsWholeJson(MemoryStream ms)
+        {
+            var reader = new Utf8JsonReader(ms.GetBuffer().AsSpan(0, (int)ms.Length), isFinalBlock: false, state: default);
+            try
+            {
+                return reader.Read() && reader.TrySkip();
+            }
+            catch (JsonException)
+            {
+                return true;
+            }
         }
     }
 }

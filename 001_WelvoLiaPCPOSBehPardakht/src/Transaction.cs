@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -458,13 +459,12 @@ namespace WelvoLia.PCPOS.BehPardakht
 
                                 string tmpA2 = "";
                                 for (int i = 0; i < tPSrvCode.Length; i++)
-                                    tmpA2 += Convert.ToUInt16(tPSrvCode[i]);
+                                    tmpA2 += tPSrvCode[i].ToString("X");
 
                                 // A2 echoes the processing code of the request. A mismatch means
-                                // the reply answers a different request and stops the parse. The
-                                // request code is parsed as decimal, so a non-numeric code such as
-                                // "ff" throws and ends in the outer catch.
-                                if (UInt16.Parse(inTransPCode) != UInt16.Parse(tmpA2))
+                                // the reply answers a different request and stops the parse. Both
+                                // codes are read as hex digits, so "ff" compares as well as "00".
+                                if (UInt16.Parse(inTransPCode, NumberStyles.HexNumber) != UInt16.Parse(tmpA2, NumberStyles.HexNumber))
                                 {
                                     trResult.ReturnCode = (int)Result.return_codes.ERR_TRANSRESULT_INVALID_PSRVCODE;
                                     return trResult;

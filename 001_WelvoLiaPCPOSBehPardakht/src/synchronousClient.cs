@@ -53,7 +53,14 @@ namespace WelvoLia.PCPOS.BehPardakht
 
         public static int ShutDown()
         {
-            sender.Disconnect(false);
+            try
+            {
+                sender.Disconnect(false);
+            }
+            finally
+            {
+                sender.Close();
+            }
             return 0;
         }
 

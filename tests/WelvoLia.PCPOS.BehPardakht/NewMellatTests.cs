@@ -30,6 +30,22 @@ namespace Tests.WelvoLia.PCPOS.BehPardakht
         }
 
         [Fact]
+        public async Task PurchaseReadsAReplySplitAcrossAPause()
+        {
+            var split = OneShotTerminal.Start(stream =>
+            {
+                if (stream.Read(new byte[1024]) == 0)
+                    return;
+                stream.Write(Encoding.UTF8.GetBytes("{\"ReturnCode\":10"));
+                Thread.Sleep(300);
+                stream.Write(Encoding.UTF8.GetBytes("0,\"Amount\":\"100\"}"));
+                OneShotTerminal.Silent(stream);
+            });
+            var reply = await new NewMellatClient("127.0.0.1", split, TimeSpan.FromSeconds(3)).PurchaseAsync(100, CancellationToken.None);
+            Assert.Equal((100, "100"), (reply.ReturnCode, reply.Amount));
+        }
+
+        [Fact]
         public void ParseKeepsOnlyRawOfANonObjectAndRejectsMalformedJson()
         {
             var array = NewMellatResponse.Parse("[100]");
