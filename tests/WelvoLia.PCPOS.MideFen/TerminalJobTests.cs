@@ -48,6 +48,7 @@ namespace Tests.WelvoLia.PCPOS.MideFen
             Assert.Equal(64, plain.CardNumberHash_Sha2.Length);
             Approved(pos.PcStarterPurchase("1000", "600,400", "", "", "21004567"), 1000);
             Approved(pos.PcStarterPurchase("2000", null, "", "", null, "PID-77"), 2000);
+            Assert.Null(pos.PosStarterPurchase("3000", null, "", "", 2, "123456789"));
             var posStarted = Approved(pos.PosStarterPurchase("3000", null, "", "", 2), 3000);
             Assert.Equal("IBAN", posStarted.PurchaseTypesDictionary["2"]);
             var byQrCode = Approved(pos.PcStarterPurchase_QR("4000", null, "", "", "QRCODE-1"), 4000);
@@ -65,6 +66,19 @@ namespace Tests.WelvoLia.PCPOS.MideFen
 
             var declined = pos.PcStarterPurchase("6000000", null, "", "");
             Assert.Equal(("05", null), (declined.ResponseCode, declined.AffectiveAmount));
+        }
+
+        [Fact]
+        public void PurchaseWithNoSplitGoesOutWhileShebasAreKept()
+        {
+            using var stub = new MideFenTerminalStub(0);
+            Common.SSpPort = stub.Port;
+            var link = new SspNetwork("127.0.0.1");
+            link.Initialization(ResponseLanguage.English, 3, AsyncType.Sync);
+            link.ShebaRepository[0] = "IR120170000000111111111111";
+            Approved(link.PcStarterPurchase("150000", null, "", ""), 150000);
+            Approved(link.PcStarterPurchase_QR("4000", "", "", "", "QRCODE-1"), 4000);
+            link.Dispose();
         }
 
         [Fact]
@@ -195,6 +209,33 @@ namespace Tests.WelvoLia.PCPOS.MideFen
             Assert.True(pos.SetCom(pty.A));
             Approved(pos.PcStarterPurchase("150000", null, "", ""), 150000);
             Assert.Equal(TransactionType.Purchase, pos.GetTransactionType());
+            Assert.Null(pos.PcStarterPurchase("1000", null, "", "", "123456789"));
+            pos.Dispose();
+        }
+
+        [Fact]
+        public void SerialLinkSetBeforeInitializationRaisesEventsAndIsFreedForTheLan()
+        {
+            using var pty = new PtyPair();
+            using var serial = new MideFenTerminalStub(0, serialPath: pty.B);
+            using var lan = new MideFenTerminalStub(0);
+            Common.SSpPort = lan.Port;
+            var pos = new PcPosFactory();
+            Assert.True(pos.SetCom(pty.A));
+            pos.Initialization(ResponseLanguage.English, 3, AsyncType.Async);
+            var events = new BlockingCollection<string>();
+            pos.CardSwiped += r => events.Add("swiped");
+            pos.PosResultReceived += r => events.Add("result " + r.ResponseCode);
+            pos.Balance();
+            Assert.True(events.TryTake(out var first, 3000));
+            Assert.True(events.TryTake(out var second, 3000));
+            Assert.Equal(("swiped", "result 00"), (first, second));
+
+            Assert.True(pos.SetLan("127.0.0.1"));
+            pos.Initialization(ResponseLanguage.English, 3, AsyncType.Sync);
+            Assert.Equal("00", pos.ConnectionTest().ResponseCode);
+            Assert.True(pos.SetCom(pty.A));
+            Approved(pos.PcStarterPurchase("150000", null, "", ""), 150000);
             pos.Dispose();
         }
     }

@@ -78,18 +78,23 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
 
         /// <summary>
         /// Returns the logger already registered for the name, or creates and registers a new one.
+        /// The lookup and the registration hold the registrar's lock, so two threads asking for the
+        /// same new name get the same logger.
         /// </summary>
         public static Logger getLogger(string name)
         {
             Logger logger;
-            try
+            lock (NameRegistrar.getMap())
             {
-                logger = (Logger)NameRegistrar.get(("logger." + name));
-            }
-            catch (NotFoundException e)
-            {
-                logger = new Logger();
-                logger.setName(name);
+                try
+                {
+                    logger = (Logger)NameRegistrar.get(("logger." + name));
+                }
+                catch (NotFoundException e)
+                {
+                    logger = new Logger();
+                    logger.setName(name);
+                }
             }
             return logger;
         }

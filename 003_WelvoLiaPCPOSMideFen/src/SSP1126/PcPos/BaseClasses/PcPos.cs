@@ -117,7 +117,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                         SSPRaiseError("71");
                         return null;
                     }
-                    if (amounts != string.Empty && ShebaRepository.Count > 0)
+                    if (!string.IsNullOrEmpty(amounts) && ShebaRepository.Count > 0)
                     {
                         try
                         {
@@ -295,9 +295,9 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                         SSPRaiseError("71");
                         return null;
                     }
-                    // Unlike PcStarterPurchase, this branch is entered whenever amounts is not
-                    // null and the repository has entries.
-                    if (amounts != null && ShebaRepository.Count > 0)
+                    // As in PcStarterPurchase, this branch is entered only when amounts is given
+                    // and the repository has entries.
+                    if (!string.IsNullOrEmpty(amounts) && ShebaRepository.Count > 0)
                     {
                         try
                         {

@@ -479,9 +479,8 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
             if (_mediaType == MediaType.Com)
             {
                 posResult = _com.PcStarterPurchase(mainAmount, amounts, additionalData, referenceData, ValidTerminalID, PurchaseID, ReserveData, ReserveFlag, Amount_Iban, totalAmount);
-                // On the Com path the result is not checked for null before TerminalId is read, so
-                // a null result throws here rather than being returned.
-                if (!String.IsNullOrEmpty(posResult.TerminalId))
+                // A null result from the connection is returned as it is, as on the Network path.
+                if (posResult != null && !String.IsNullOrEmpty(posResult.TerminalId))
                 {
                     ev.addMessage("Method : PcStarterPurchase Called and result = " + posResult.ToString());
                     logListener.log(ev, "10000");
@@ -564,8 +563,8 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
             if (_mediaType == MediaType.Com)
             {
                 posResult = _com.PosStarterPurchase(mainAmount, amounts, additionalData, referenceData, purchaseType, ValidTerminalID, PurchaseID,ReserveData,ReserveFlag, Amount_Iban, totalAmount);
-                // The Com path checks for null before reading TerminalId; the Network path below
-                // reads it directly, so a null network result throws instead of being returned.
+                // Both paths check for null before reading TerminalId, so a null result is
+                // returned as it is.
                 if (posResult != null)
                 {
                     if (!String.IsNullOrEmpty(posResult.TerminalId))
@@ -579,7 +578,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
             else if (_mediaType == MediaType.Network)
             {
                 posResult = _network.PosStarterPurchase(mainAmount, amounts, additionalData, referenceData, purchaseType, ValidTerminalID, PurchaseID, ReserveData, ReserveFlag, Amount_Iban, totalAmount);
-                if (!String.IsNullOrEmpty(posResult.TerminalId))
+                if (posResult != null && !String.IsNullOrEmpty(posResult.TerminalId))
                 {
                     ev.addMessage("Method : PosStarterPurchase Called and result = " + posResult.ToString());
                     logListener.log(ev, "10000");
@@ -777,9 +776,9 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 			// value.
 			int baudRate = 19200;
 			bool isSetComCalledForTheFirstTime = false;
-			// Switching to Com drops the network reference without disposing it, and from here on
-			// every request goes only to _com. Because Dispose checks _mediaType, a network object
-			// dropped here is never disposed by this factory.
+			// Switching to Com disposes the network object, which closes its socket, and drops the
+			// reference; from here on every request goes only to _com.
+			_network?.Dispose();
 			_network = null;
 			_mediaType = MediaType.Com;
 			bool setComResponse = false;
@@ -832,14 +831,14 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 		/// </summary>
         public bool SetLan(String ip)
 		{
-			// Switching to Network drops the Com reference without disposing it, so the serial
-			// port it holds stays open until that object is collected; call Dispose while still in
-			// Com mode first if the port must be released.
+			// Switching to Network disposes the Com object, which releases its serial port, and
+			// drops the reference, so a later SetCom opens the port anew.
+			_com?.Dispose();
 			_com = null;
 			_mediaType = MediaType.Network;
 			bool setLanResonse = false;
-			// A new SspNetwork is built only once; later calls keep the same object and its event
-			// subscriptions and only change its address.
+			// A new SspNetwork is built only when none is held (first call, or after SetCom); later
+			// calls keep the same object and its event subscriptions and only change its address.
 			if ( _network == null )
 			{
 				// Initialization is not called here, so a caller must call Initialization after
