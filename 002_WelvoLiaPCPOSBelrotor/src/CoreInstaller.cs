@@ -37,8 +37,10 @@ namespace WelvoLia.PCPOS.Belrotor
             try
             {
                 string appLocation = Context.Parameters["targetdir"];
+                // The library only reads its configuration files, so every user may read them but
+                // not change them.
                 FileSystemAccessRule everyone = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                                                       FileSystemRights.FullControl, AccessControlType.Allow);
+                                                       FileSystemRights.Read, AccessControlType.Allow);
                 if (!string.IsNullOrEmpty(appLocation) && Directory.Exists(appLocation))
                 {
                     string[] files = Directory.GetFiles(appLocation, "sadadconfig*", SearchOption.AllDirectories);

@@ -120,7 +120,11 @@ namespace WelvoLia.PCPOS.Belrotor
                 Utility.LogPcPos(exception);
             }
 
-            return result;
+            // The listener may still be adding after the wait, so the caller gets a copy.
+            lock (result)
+            {
+                return result.ToList();
+            }
         }
 
         private List<PosDevice> SearchWithFilter(
@@ -178,7 +182,10 @@ namespace WelvoLia.PCPOS.Belrotor
                         Logger.Info(message);
 
                         var device = ParseDevice(message);
-                        AddIfMissing(searchResult, device);
+                        lock (searchResult)
+                        {
+                            AddIfMissing(searchResult, device);
+                        }
                     }
                 }
                 catch (Exception exception)

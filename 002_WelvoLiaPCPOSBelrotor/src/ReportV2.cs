@@ -137,7 +137,8 @@ namespace WelvoLia.PCPOS.Belrotor
                 i += 3;
                 try
                 {
-                    while (i < int.Parse(transactionCount))
+                    // transCnt tells no record count, so the records run to the end of the reply.
+                    while (i < bufferChars.Count)
                     {
                         // Each pass takes 62 fixed characters (2+12+6+8+6+12+12+2 for the fields,
                         // plus 2 for lenOrderID), then lenOrderID characters of order id. For

@@ -30,7 +30,7 @@ namespace WelvoLia.PCPOS.Belrotor
         /// become more than 508 bytes.
         /// </para>
         /// </summary>
-        public string SaleId { get; set; }
+        public string SaleId { get => SaleIdTlv.RawData; set => SaleIdTlv = new TLV(value, "D2"); }
 
         /// <summary>
         /// Bill amount 
@@ -55,9 +55,8 @@ namespace WelvoLia.PCPOS.Belrotor
             // Index is written with D4, so 7 becomes "0007" and -7 becomes "-0007". Values above
             // 9999 widen the field instead of failing.
             Index = index;
-            // The TLV is built once from this argument, so assigning SaleId later does not change
-            // what ToString or ToBcdString emit. A null saleId gives an empty Data, but
-            // ToBcdString then throws NullReferenceException.
+            // SaleId is held in the TLV, so assigning it later changes what ToString and
+            // ToBcdString emit. A null saleId gives an empty Data and ToBcdString part.
             SaleIdTlv = new TLV(saleId, "D2");
             SaleId = saleId;
             // The long cast drops the fraction when serializing, so 1500.75 becomes

@@ -164,8 +164,7 @@ namespace WelvoLia.PCPOS.Belrotor
             // This must run after the port exists so the read and write timeouts reach it. Values
             // below 5000 ms are raised to 5000.
             SetTimeout(timeout);
-            // The buffer starts as an empty array, not null, because Receive and DataReceived lock
-            // on it.
+            // The buffer starts as an empty array, not null, so Receive finds no frame in it.
             ReceiveBuffer = new byte[] { };
             HasTimeoutError = false;
         }
@@ -178,6 +177,7 @@ namespace WelvoLia.PCPOS.Belrotor
 
         AutoResetEvent signal = new AutoResetEvent(false);
         private readonly object locker = new object();
+        private readonly object bufferLocker = new object();
         private bool isDisconnected = true;
 
         /// <summary>
@@ -251,14 +251,14 @@ namespace WelvoLia.PCPOS.Belrotor
                 data.Add((byte)nextValue);
             }
 
-            lock (ReceiveBuffer)
+            lock (bufferLocker)
             {
                 // Each event replaces the whole buffer, so a frame that Receive has not yet taken
                 // is lost when the next one arrives.
                 ReceiveBuffer = data.ToArray();
             }
             // This releases one waiting Receive. With no waiter, the event stays set until the
-            // next WaitOne.
+            // next WaitOne or Send.
             signal.Set();
         }
         /// <summary>
@@ -309,6 +309,13 @@ namespace WelvoLia.PCPOS.Belrotor
                 // next frame.
                 Connection.ReadExisting();
                 Connection.ReadExisting();
+                // A frame already read but never taken, and its signal, are dropped for the same
+                // reason.
+                lock (bufferLocker)
+                {
+                    ReceiveBuffer = new byte[] { };
+                }
+                signal.Reset();
             }
         }
 
@@ -321,13 +328,13 @@ namespace WelvoLia.PCPOS.Belrotor
             // The flag is reset on every call, so it describes only the latest wait.
             HasTimeoutError = false;
 
-            // A Set left over from Disconnect, CancelReceive or an earlier frame makes this return
-            // at once.
+            // A Set left over from Disconnect, CancelReceive or a frame come since the last Send
+            // makes this return at once.
             if (signal.WaitOne(Timeout))
             {
                 try
                 {
-                    lock (ReceiveBuffer)
+                    lock (bufferLocker)
                     {
                         if (ReceiveBuffer == null || ReceiveBuffer.Length == 0)
                         {
@@ -337,7 +344,7 @@ namespace WelvoLia.PCPOS.Belrotor
                         }
                         var data = new byte[ReceiveBuffer.Length];
                         ReceiveBuffer.CopyTo(data, 0);
-                        Array.Clear(ReceiveBuffer, 0, ReceiveBuffer.Length);
+                        ReceiveBuffer = new byte[] { };
 
                         return data;
                     }
@@ -362,7 +369,7 @@ namespace WelvoLia.PCPOS.Belrotor
             {
                 try
                 {
-                    lock (ReceiveBuffer)
+                    lock (bufferLocker)
                     {
                         if (ReceiveBuffer == null || ReceiveBuffer.Length == 0)
                         {
@@ -370,7 +377,7 @@ namespace WelvoLia.PCPOS.Belrotor
                         }
                         var data = new byte[ReceiveBuffer.Length];
                         ReceiveBuffer.CopyTo(data, 0);
-                        Array.Clear(ReceiveBuffer, 0, ReceiveBuffer.Length);
+                        ReceiveBuffer = new byte[] { };
 
                         return data;
                     }

@@ -44,7 +44,9 @@ namespace WelvoLia.PCPOS.Belrotor
         /// <returns></returns>
         public string ToBcdString()
         {
-            // This needs a non-null RawData, while Data and ToString return "" for null instead.
+            // Like Data and ToString, this returns "" for a null RawData.
+            if (RawData == null)
+                return "";
             var len = RawData.Length;
             return string.Format("{0}{1}",
                 len.ToString(LengthFormat),

@@ -74,5 +74,16 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
             // Digits of the name are compared in their Persian form.
             Assert.Equal("127.0.0.2", Assert.Single(Search((d, port) => d.SearchPcPosByMerchantName(port, 800, "Shop 12", PcPosOperationMode.Sync))).IpAddress);
         }
+
+        [Fact]
+        public void SearchEndingWhileAnnouncementsArriveGivesEachDeviceOnce()
+        {
+            var many = Enumerable.Range(0, 20000).Select(n => Devices[0] with { IpAddress = $"127.1.{n / 256}.{n % 256}" }).ToArray();
+            var port = FreeUdpPort();
+            using var announcer = new PcPosAnnouncerStub(port, many, 1);
+            var devices = new PcPosDiscovery().SearchPcPos(port, 300, PcPosOperationMode.Sync);
+            Assert.NotEmpty(devices);
+            Assert.Equal(devices.Count, devices.Select(d => d.IpAddress).Distinct().Count());
+        }
     }
 }

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using DeviceStubs;
 using WelvoLia.PCPOS.Belrotor;
+using WelvoLia.PCPOS.Belrotor.MessageEngine;
 using WelvoLia.PCPOS.Belrotor.Models.Configurations;
 using Xunit;
 
@@ -160,6 +163,45 @@ namespace Tests.WelvoLia.PCPOS.Belrotor
             var sale = Assert.Single(found.Reports);
             Assert.Equal(("000000015000", "6037991234567890", "12345678", "000000012345678"), (sale.Amount, sale.Pan, sale.TerminalId, sale.MerchantId));
             Assert.Equal("05REP-1", LastRequest["SearchOrderId"]);
+        }
+
+        [Fact]
+        public void ReportReplyCountingOneRecordGivesThatRecord()
+        {
+            var reply = "0070" + "001" + "00" + "000000015000" + "000001" + "20250101" + "120000" + "603799**7890" + "250101000001" + "00" + "05" + "REP-9";
+            var report = new ReportV2(null!).Deserialize(Encoding.ASCII.GetBytes(reply));
+            Assert.Equal(("REP-9", "000000015000"), (Assert.Single(report.Reports).OrderId, report.Reports[0].Amount));
+        }
+
+        [Fact]
+        public void ModemTakesEachReplyOnce()
+        {
+            var modem = new SerialModem(DeviceType.Other, _fixture.Pty.A);
+            modem.Connect();
+            try
+            {
+                var report = new NonTransactionMessage();
+                report.SetPacketType(PacketType.Request);
+                report.SetFunctionCode("0013");
+                modem.Send(report);
+                Assert.Equal("21", Encoding.ASCII.GetString(modem.Receive()));
+                // The report's answer comes and is left uncollected; the Ack closing it gets no answer.
+                Thread.Sleep(500);
+                var closing = new NonTransactionMessage();
+                closing.SetPacketType(PacketType.Ack);
+                modem.Send(closing);
+                Assert.Empty(modem.Receive(1000));
+                var inm = new NonTransactionMessage();
+                inm.SetPacketType(PacketType.Inm);
+                modem.Send(inm);
+                Assert.Equal("21", Encoding.ASCII.GetString(modem.Receive()));
+            }
+            finally
+            {
+                // Disconnect wakes Receive, with nothing new to give.
+                modem.Disconnect();
+            }
+            Assert.Empty(modem.Receive());
         }
     }
 }
