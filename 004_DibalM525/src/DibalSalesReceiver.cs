@@ -41,13 +41,13 @@ namespace DibalM525
         {
             // Accept errors are swallowed and the loop tries again. Stop ends the loop through the
             // token, or by stopping the listener so the pending accept fails.
-            while (!_cts!.IsCancellationRequested)
+            var cancelTask = Task.Delay(Timeout.Infinite, _cts!.Token);
+            while (!_cts.IsCancellationRequested)
             {
                 try
                 {
                     // Correct way to cancel TcpListener in NETStandard 2.0:
                     var acceptTask = _listener.AcceptTcpClientAsync();
-                    var cancelTask = Task.Delay(Timeout.Infinite, _cts.Token);
                     var completed = await Task.WhenAny(acceptTask, cancelTask);
                     if (completed == cancelTask)
                         break;
@@ -71,16 +71,17 @@ namespace DibalM525
                 // Buffer to accommodate multiple LY records (if the scale sends 100 at once)
                 // LY = 130 chars. 100 items = 13,000 bytes.
                 byte[] buffer = new byte[13000];
-                // Only one read is done, so records arriving in later TCP segments, or beyond
-                // 13000 bytes, are not processed.
-                int bytesRead = await stream.ReadAsync(buffer, 0, buffer.Length);
+                // Reads until the scale closes the connection; bytes short of a full record wait
+                // at the front of the buffer for the rest of it.
+                int bytesRead, kept = 0;
 
-                if (bytesRead > 0)
+                while ((bytesRead = await stream.ReadAsync(buffer, kept, buffer.Length - kept)) > 0)
                 {
+                    bytesRead += kept;
                     // We need to determine the number of sub-records. assuming all have the same size (130)
                     int recordSize = 130;
-                    // Trailing bytes short of a full 130-character record are dropped; 275 bytes
-                    // gives two records and 15 discarded bytes.
+                    // Trailing bytes short of a full 130-character record are kept for the next
+                    // read; 275 bytes gives two records and 15 bytes kept.
                     int count = bytesRead / recordSize;
 
                     for (int i = 0; i < count; i++)
@@ -99,6 +100,8 @@ namespace DibalM525
                             OnSaleReceived?.Invoke(registro);
                         }
                     }
+                    kept = bytesRead - count * recordSize;
+                    Array.Copy(buffer, count * recordSize, buffer, 0, kept);
                 }
             }
         }

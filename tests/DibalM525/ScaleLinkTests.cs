@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using DeviceStubs;
@@ -50,8 +52,8 @@ namespace Tests.DibalM525
             Assert.NotNull(down.Exception);
         }
 
-        [Fact]
-        public void ReceiverRaisesOneSalePerRecordAndParsesEveryField()
+        /// <summary>Runs a receiver on a free port while send writes to it, and returns the sales raised.</summary>
+        private static Register_LY[] Receive(Action<int> send)
         {
             var port = TestPorts.FreePort();
             var receiver = new DibalSalesReceiver();
@@ -60,19 +62,25 @@ namespace Tests.DibalM525
             receiver.Start("127.0.0.1", port);
             try
             {
-                ScaleStub.SendSales("127.0.0.1", port, new[]
-                {
-                    new ScaleSale(42, 1001, 1250, 156250, 125000),
-                    new ScaleSale(43, 1002, 0, 45000, 45000, Item2Code: 1003, Item2Weight: 500, Item2Amount: 10000, Item2Price: 20000),
-                });
+                send(port);
                 for (var i = 0; i < 100 && sales.Count < 2; i++) Thread.Sleep(50);
             }
             finally
             {
                 receiver.Stop();
             }
+            return sales.ToArray();
+        }
 
-            var received = sales.ToArray();
+        [Fact]
+        public void ReceiverRaisesOneSalePerRecordAndParsesEveryField()
+        {
+            var received = Receive(port => ScaleStub.SendSales("127.0.0.1", port, new[]
+            {
+                new ScaleSale(42, 1001, 1250, 156250, 125000),
+                new ScaleSale(43, 1002, 0, 45000, 45000, Item2Code: 1003, Item2Weight: 500, Item2Amount: 10000, Item2Price: 20000),
+            }));
+
             Assert.Equal(2, received.Length);
             var first = received.Single(s => s.TicketNumber == "000042");
             Assert.Equal(("LY", "01", "000156250", "001001", "001250", "000156250", "0125000", "2612131530"),
@@ -82,6 +90,23 @@ namespace Tests.DibalM525
             Assert.Equal("000055000", second.TotalAmount);
             Assert.Equal(("001003", "000500", "0000010000", "0020000", "0"),
                 (second.Article2!.ItemCode, second.Article2.Weight, second.Article2.Amount, second.Article2.Price, second.Article2.OperationKind));
+        }
+
+        [Fact]
+        public void ReceiverJoinsRecordsSplitAcrossReads()
+        {
+            var bytes = Encoding.ASCII.GetBytes(ScaleStub.ComposeLY(new ScaleSale(44, 1001, 1250, 156250, 125000))
+                + ScaleStub.ComposeLY(new ScaleSale(45, 1002, 0, 45000, 45000)));
+            var received = Receive(port =>
+            {
+                using var client = new TcpClient("127.0.0.1", port);
+                // A record and a half, then the rest, as two TCP segments.
+                client.GetStream().Write(bytes, 0, 200);
+                Thread.Sleep(300);
+                client.GetStream().Write(bytes, 200, bytes.Length - 200);
+            });
+
+            Assert.Equal(new[] { "000044", "000045" }, received.Select(s => s.TicketNumber).ToArray());
         }
     }
 }
