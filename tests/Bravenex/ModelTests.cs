@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Bravenex.LegacyZendalorHelperClasses;
 using Bravenex.LegacyZendalorModel;
 using Xunit;
 
@@ -37,11 +38,13 @@ namespace Tests.Bravenex
         {
             var weighed = netReceiptDetail.Create(345, "12\n1001\nApples\n20000\n1500\nW\n100\n0\n0");
             var counted = netReceiptDetail.Create(345, "12\n1002\nMilk\n45000\n2\nQ\n0\n9\n810");
+            var dear = netReceiptDetail.Create(345, "12\n1004\nSaffron\n2000000\n1500\nW\n100000\n0\n0");
 
             Assert.Equal(("1001", 30000, 150), (weighed.ItemCode, weighed.Total_price, weighed.Total_discount));
             Assert.Equal((90000, 0, 810), (counted.Total_price, counted.Total_discount, counted.Total_detail_tax));
+            Assert.Equal((3000000, 150000), (dear.Total_price, dear.Total_discount));
             var fields = weighed.GetWithComma().Split('\t');
-            Assert.Equal(new[] { "12", "345", "Apples" }, fields[..3]);
+            Assert.Equal(new[] { "12", "345", "Apples", "1001" }, fields[..4]);
             Assert.Equal(new[] { 1500.ToString("N0"), 20000.ToString("N0"), 30000.ToString("N0"), "(100)", "(150)", "W", "0", "0" }, fields[4..12]);
             Assert.Equal(new[] { "Q", "(9)", $"({810:N0})" }, counted.GetWithComma().Split('\t')[9..12]);
         }
@@ -71,6 +74,24 @@ namespace Tests.Bravenex
 
             Assert.Equal("@#@g\nKiosk 1\n3\nTrue\nFalse\nTrue\n9\n1\n4", system.GetCommandString());
             Assert.Equal("@#@h\n2\n3\n5\n1\nTrue\nShop\nStreet 1\n\n\nThanks\n\n", printer.GetCommandString());
+        }
+
+        [Fact]
+        public void NetworkSettingsReadBackAsWrittenAndWriteAgain()
+        {
+            var setting = new netNetworkSetting
+            {
+                _server_ip = "192.168.1.10", _port = 8080, _ssid = "Shop", _security_mode = "wpa2", _encrypt_type = "aes",
+                _wskey = "secret12", _local_ip = "192.168.1.20", _network_ip_mask = "255.255.255.0", _defult_getway = "192.168.1.1"
+            };
+            var bytes = ZendalorHelper.SerializeNetworkSetting(setting, out _);
+
+            var read = ZendalorHelper.ReadNetworkSetting(new BinaryReader(new MemoryStream(bytes)));
+
+            Assert.Equal(("192.168.1.10", 8080, "Shop", "WPA2", "secret12", "255.255.255.0"),
+                (read._server_ip, read._port, read._ssid, read._security_mode, read._wskey, read._network_ip_mask));
+            Assert.Equal(bytes, ZendalorHelper.SerializeNetworkSetting(read, out var result));
+            Assert.Equal(CommandResult.OK, result);
         }
 
         [Fact]

@@ -42,8 +42,8 @@ public class PLUWriter {
 			} else if (pluList.Count == 0) {
 				result = CommandResult.PLUListEmpty;
 			} else {
-				var fileStream = new FileStream(path, FileMode.Create);
-				var binaryWriter = new BinaryWriter(fileStream);
+				using var fileStream = new FileStream(path, FileMode.Create);
+				using var binaryWriter = new BinaryWriter(fileStream);
 				foreach (var netPLU in pluList) {
 					// Fills every slot between the previous item and this one with a blank record.
 					// For example, memories 2 then 5 give blanks for indexes 2 and 3.

@@ -242,24 +242,24 @@ namespace Bravenex.LegacyZendalorHelperClasses
 		{
 			var netNetworkSetting = new netNetworkSetting();
 			var array = reader.ReadBytes(16);
-			netNetworkSetting._server_ip = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._server_ip = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(4);
 			// The fourth byte is ignored, so ports are limited to 24 bits.
 			netNetworkSetting._port = array[0] + array[1] * 256 + array[2] * 65536;
 			array = reader.ReadBytes(20);
-			netNetworkSetting._ssid = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._ssid = Encoding.GetEncoding(1256).GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._security_mode = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._security_mode = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._encrypt_type = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._encrypt_type = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(20);
-			netNetworkSetting._wskey = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._wskey = Encoding.GetEncoding(1256).GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._local_ip = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._local_ip = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._network_ip_mask = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._network_ip_mask = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._defult_getway = Encoding.ASCII.GetString(array, 0, array.Length);
+			netNetworkSetting._defult_getway = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			return netNetworkSetting;
 		}
 		internal static byte[] SerializePluText(netPLU plu)

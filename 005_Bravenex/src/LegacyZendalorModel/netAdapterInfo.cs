@@ -27,15 +27,13 @@ namespace Bravenex.LegacyZendalorModel
                 if (adapter.NetworkInterfaceType == NetworkInterfaceType.Ethernet ||
                 adapter.NetworkInterfaceType == NetworkInterfaceType.Wireless80211)
                 {
-                    // A new item is created for each adapter only, so the list can hold the same
-                    // object more than once.
-                    netAdapterInfo item = new netAdapterInfo();
                     IPInterfaceProperties adapterProperties = adapter.GetIPProperties();
                     foreach (UnicastIPAddressInformation ip in adapterProperties.UnicastAddresses)
                     {
                         // Skips IPv6 addresses and any address without an IPv4 mask.
                         if (ip.IPv4Mask != null && ip.Address.AddressFamily == AddressFamily.InterNetwork)
                         {
+                            netAdapterInfo item = new netAdapterInfo();
                             item.IP = ip.Address.ToString();
                             item.NetMask = ip.IPv4Mask.ToString();
                             // Gateway becomes an empty string when no gateway is configured, never

@@ -74,7 +74,7 @@ namespace Bravenex.LegacyZendalorModel
         public int Weight_quantity { get; set; }
 
         /// <summary>
-        /// This overload keeps the product code as text in ItemCode and leaves Product_id at 0. The
+        /// This overload keeps the product code as text in ItemCode and parses it into Product_id. The
         /// format check in the catch block covers everything except Serial_no, which throws out of
         /// the constructor when it is not numeric.
         /// </summary>
@@ -86,17 +86,19 @@ namespace Bravenex.LegacyZendalorModel
             try
             {
                 this.ItemCode = product_id;
+                this.Product_id = Convert.ToInt32(product_id);
                 this.Discount = Convert.ToInt32(discount);
                 this.Name = name;
                 this.Price = Convert.ToInt32(price);
                 this.Weight_quantity = Convert.ToInt32(weight_quantity);
                 // For weighed items marked 'W', quantity is in thousandths. For example, 1500 at a
                 // price of 20000 gives 30000. For counted items, quantity times price is used as
-                // it is. The product is computed in int, so very large values can overflow.
+                // it is. The weighed product is computed in long before the division; the counted
+                // one in int, so very large values can overflow.
                 if (unit[0] == 'W')
                 {
-                    this.Total_price = ((this.Weight_quantity * this.Price) / 1000);
-                    this.Total_discount = ((this.Weight_quantity * this.Discount) / 1000);
+                    this.Total_price = (int)(((long)this.Weight_quantity * this.Price) / 1000);
+                    this.Total_discount = (int)(((long)this.Weight_quantity * this.Discount) / 1000);
                 }
                 else
                 {
@@ -116,6 +118,8 @@ namespace Bravenex.LegacyZendalorModel
                 Name = "#Bad Format#";
                 Weight_quantity = 0;
                 Price = 0;
+                Total_price = 0;
+                Total_discount = 0;
                 Unit = 0;
             }
         }
@@ -140,8 +144,8 @@ namespace Bravenex.LegacyZendalorModel
                 this.Total_discount = (this.Weight_quantity * this.Discount);
                 if (unit[0] == 'W')
                 {
-                    this.Total_price = (this.Total_price / 1000);
-                    this.Total_discount = (this.Total_discount / 1000);
+                    this.Total_price = (int)(((long)this.Weight_quantity * this.Price) / 1000);
+                    this.Total_discount = (int)(((long)this.Weight_quantity * this.Discount) / 1000);
                 }
                 this.Unit = Convert.ToByte(unit[0]);
                 this.Plu_tax = Convert.ToInt32(tax);
@@ -153,6 +157,8 @@ namespace Bravenex.LegacyZendalorModel
                 Name = "#Bad Format#";
                 Weight_quantity = 0;
                 Price = 0;
+                Total_price = 0;
+                Total_discount = 0;
                 Unit = 0;
             }
         }
