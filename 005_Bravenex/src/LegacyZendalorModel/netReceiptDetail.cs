@@ -74,7 +74,8 @@ namespace Bravenex.LegacyZendalorModel
         public int Weight_quantity { get; set; }
 
         /// <summary>
-        /// This overload keeps the product code as text in ItemCode and parses it into Product_id. The
+        /// This overload keeps the product code as text in ItemCode and, when it is a number, in
+        /// Product_id; other codes leave Product_id at 0. The
         /// format check in the catch block covers everything except Serial_no, which throws out of
         /// the constructor when it is not numeric.
         /// </summary>
@@ -86,7 +87,8 @@ namespace Bravenex.LegacyZendalorModel
             try
             {
                 this.ItemCode = product_id;
-                this.Product_id = Convert.ToInt32(product_id);
+                if (int.TryParse(product_id, out var productId))
+                    this.Product_id = productId;
                 this.Discount = Convert.ToInt32(discount);
                 this.Name = name;
                 this.Price = Convert.ToInt32(price);
