@@ -57,7 +57,6 @@ namespace WelvoLia.PCPOS.Belrotor
             Index = index;
             // SaleId is held in the TLV, so assigning it later changes what ToString and
             // ToBcdString emit. A null saleId gives an empty Data and ToBcdString part.
-            SaleIdTlv = new TLV(saleId, "D2");
             SaleId = saleId;
             // The long cast drops the fraction when serializing, so 1500.75 becomes
             // "000000001500". Sale id "12345" serializes as "0512345", and ids longer than 99
