@@ -15,7 +15,7 @@ namespace DibalM525
             // This is a crucial implementation detail, assuming fixed string positions from the PDF.
             
             // Position 1-2 (Index in C# is 0 to 1)
-            var obj = new Register_LY
+            var record = new Register_LY
             {
                 Initializer = raw.Substring(0, 2),
                 Key = raw.Substring(2, 2),
@@ -47,12 +47,12 @@ namespace DibalM525
             };
 
 
-            var formated_article2 = obj.LineArticle2;
+            var formated_article2 = record.LineArticle2;
             // A second article is built only when the 38-character block holds something other
             // than zeros and whitespace; otherwise Article2 stays null.
             if (!string.IsNullOrWhiteSpace(formated_article2.Trim('0')))
             {
-                obj.Article2 = new LineArticle2
+                record.Article2 = new LineArticle2
                     {
                         ItemCode = formated_article2.Substring(1, 6),
                         Weight = formated_article2.Substring(7, 6),
@@ -62,7 +62,7 @@ namespace DibalM525
                     };
             }
 
-            return obj;
+            return record;
         }
     }
 }
