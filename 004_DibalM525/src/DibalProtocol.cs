@@ -47,13 +47,11 @@ namespace DibalM525
             var barcode = (item.Barcode ?? string.Empty).PadRight(13, '0');
             if (barcode.Length > 13) barcode = barcode.Substring(0, 13);
 
-            int teclaDirecta = item.DirectKey;
-
             var sb = new StringBuilder();
             // Numeric formats pad but never truncate, so a code above 999999 or a negative value
             // widens the record and shifts every later field.
             sb.Append($"AGM{item.Code:000000}");        // codigo
-            sb.Append($"{teclaDirecta:000}");           // tecla directa
+            sb.Append($"{item.DirectKey:000}");         // tecla directa
             sb.Append($"{precio:0000000}");             // precio
             sb.Append(descAr);                          // descripcion AR
             sb.Append(descEn);                          // descripcion EN
