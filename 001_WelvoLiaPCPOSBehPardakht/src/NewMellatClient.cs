@@ -97,8 +97,7 @@ namespace WelvoLia.PCPOS.BehPardakht
                 throw new InvalidOperationException("Empty response received from Mellat POS.");
             }
 
-            var result = NewMellatResponse.Parse(responseString);
-            return result;
+            return NewMellatResponse.Parse(responseString);
         }
 
         private async Task ConnectAsync(TcpClient client, CancellationToken token)

@@ -108,8 +108,7 @@ namespace WelvoLia.PCPOS.BehPardakht
                             effectiveData[i] = RecData_All[j];
                             j++;
                         }
-                        CRCTool.CRCCode crcCode = CRCTool.CRCCode.CRC16;
-                        crc.Init(crcCode);
+                        crc.Init(CRCTool.CRCCode.CRC16);
                         // BitConverter.GetBytes uses the machine's byte order, which is
                         // little-endian on usual PCs. The received checksum is therefore compared
                         // low byte first.
