@@ -625,12 +625,12 @@ namespace WelvoLia.PCPOS.BehPardakht
                     trResult.AccountNo = Int64.Parse(TransAccountNo).ToString();
                     trResult.TerminalNo = Int64.Parse(TransTerminalNo).ToString();
 
-                    if (TransAccountSaleCreadit.ToString().Length > 0)
+                    if (TransAccountSaleCreadit.Length > 0)
                         trResult.AccountSaleCreadit = Int64.Parse(TransAccountSaleCreadit).ToString();
 
                     // With processing code "ff", a reply that carries a request id is reported as
                     // arriving too late, whatever its status.
-                    if (trResult.ReqID.ToString().Length > 0 && inTransPCode == "ff")
+                    if (trResult.ReqID.Length > 0 && inTransPCode == "ff")
                     {
                         trResult.ReturnCode = Convert.ToInt32(Result.return_codes.ERR_POS_RESPONSE_RECEIVED_TOO_LATE);
                         return trResult;
