@@ -209,11 +209,11 @@ namespace WelvoLia.PCPOS.BehPardakht
                                 // BCD values are expanded into one byte per digit and then
                                 // concatenated as decimal text, so leading zero digits are kept in
                                 // the string at this point.
-                                byte[] tDate = BCD2ByteArray(RecData_C1);
+                                byte[] tSerial = BCD2ByteArray(RecData_C1);
 
                                 string tmpC1 = "";
-                                for (int i = 0; i < tDate.Length; i++)
-                                    tmpC1 += Convert.ToUInt16(tDate[i]);
+                                for (int i = 0; i < tSerial.Length; i++)
+                                    tmpC1 += Convert.ToUInt16(tSerial[i]);
 
                                 TransFields += ",C1:" + tmpC1;
                                 TransSerialTransaction = tmpC1;
@@ -384,11 +384,11 @@ namespace WelvoLia.PCPOS.BehPardakht
                                     j++;
                                 }
 
-                                byte[] tautodix = BCD2ByteArray(RecData_CB);
+                                byte[] tSaleCredit = BCD2ByteArray(RecData_CB);
 
                                 string tmpCB = "";
-                                for (int i = 0; i < tautodix.Length; i++)
-                                    tmpCB += Convert.ToUInt16(tautodix[i]);
+                                for (int i = 0; i < tSaleCredit.Length; i++)
+                                    tmpCB += Convert.ToUInt16(tSaleCredit[i]);
 
                                 TransFields += ",CB:" + tmpCB;
                                 TransAccountSaleCreadit = Int64.Parse(tmpCB).ToString();
@@ -732,9 +732,9 @@ namespace WelvoLia.PCPOS.BehPardakht
             // before the final repetition, and the second also a trailing space, so they match
             // only text with those spaces.
             Regex myregex_arabic_test = new Regex(@"^[\u0600-\u06FF]+$");
-            Regex myregex_en = new Regex(@"^[آابپتثجچحخدذرزژسشصضطظعغفقکگلمنوهی] +$ ");
+            Regex myregex_letters = new Regex(@"^[آابپتثجچحخدذرزژسشصضطظعغفقکگلمنوهی] +$ ");
             Regex myregex_no = new Regex(@"^[\u06F0-\u06F9] +$");
-            return (myregex_arabic_test.IsMatch(text) || myregex_en.IsMatch(text) || myregex_no.IsMatch(text));
+            return (myregex_arabic_test.IsMatch(text) || myregex_letters.IsMatch(text) || myregex_no.IsMatch(text));
         }
     }
 }
