@@ -188,7 +188,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
         /// <returns></returns>
         internal static CommandResult ArgCheckingPLUList(List<netPLU> pluList, out string message)
         {
-            int maxHotKey = -1;
+            int lastHotKey = -1;
             message = "";
 
             // Only adjacent duplicates are detected: each memory value is compared with the
@@ -196,7 +196,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
             // returned with an empty message.
             foreach (netPLU PLU in pluList)
             {
-                if (PLU.memory == maxHotKey)
+                if (PLU.memory == lastHotKey)
                     return CommandResult.DuplicatedHotkey;
 
                 CommandResult result = ArgCheckingPLU(PLU, out message);
@@ -205,7 +205,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
                     return result;
                 }
 
-                maxHotKey = PLU.memory;
+                lastHotKey = PLU.memory;
             }
             return CommandResult.OK;
         }

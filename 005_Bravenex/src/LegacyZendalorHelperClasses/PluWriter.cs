@@ -44,15 +44,15 @@ public class PLUWriter {
 			} else {
 				using var fileStream = new FileStream(path, FileMode.Create);
 				using var binaryWriter = new BinaryWriter(fileStream);
-				foreach (var netPLU in pluList) {
+				foreach (var plu in pluList) {
 					// Fills every slot between the previous item and this one with a blank record.
 					// For example, memories 2 then 5 give blanks for indexes 2 and 3.
-					for (index = lastMemory; index < netPLU.memory - 1; index++) {
+					for (index = lastMemory; index < plu.memory - 1; index++) {
 						allPlus.Add(netPLU.BlankPLU(index));
 					}
-					netPLU.attrib = 78;
-					allPlus.Add(netPLU);
-					lastMemory = netPLU.memory;
+					plu.attrib = 78;
+					allPlus.Add(plu);
+					lastMemory = plu.memory;
 				}
 				// Pads the table out to 35 slots, so even a short list covers the full range.
 				for (index = lastMemory; index < 35; index++) {

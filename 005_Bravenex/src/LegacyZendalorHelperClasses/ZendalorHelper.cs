@@ -123,7 +123,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
 		}
 		internal static netPLU DeserializePlu(string response)
 		{
-			var netPLU = new netPLU();
+			var plu = new netPLU();
 			// The device numbers slots from 0, so memory is the index plus 1; SerializePlu
 			// subtracts the 1 again. An empty numeric group makes its conversion throw.
 			var match = Regex.Match(response, "^@#@j\n(?<plu_index>\\d+)\n(?<product_id>\\d+)\n(?<price>\\d*)\n(?<name>[^\n]*)\n(?<barcode>[^\n]*)\n(?<unit>[AQW])\n(?<discount>\\d*)\n(?<tax>\\d*)\n(?<change_price>(True|False))\n(?<purchase_price>\\d*).##$");
@@ -131,18 +131,18 @@ namespace Bravenex.LegacyZendalorHelperClasses
 			{
 				return null;
 			}
-			netPLU.attrib = 78;
-			netPLU.barcode = match.Groups["barcode"].Value;
-			netPLU.change_price = match.Groups["change_price"].Value == "True";
-			netPLU.discount = Convert.ToInt32(match.Groups["discount"].Value);
-			netPLU.name = match.Groups["name"].Value;
-			netPLU.memory = Convert.ToInt32(match.Groups["plu_index"].Value) + 1;
-			netPLU.price = Convert.ToInt32(match.Groups["price"].Value);
-			netPLU.purchase_price = Convert.ToInt32(match.Groups["purchase_price"].Value);
-			netPLU.prod_id = Convert.ToInt32(match.Groups["product_id"].Value);
-			netPLU.tax = Convert.ToByte(match.Groups["tax"].Value);
-			netPLU.unit = (byte)match.Groups["unit"].Value[0];
-			return netPLU;
+			plu.attrib = 78;
+			plu.barcode = match.Groups["barcode"].Value;
+			plu.change_price = match.Groups["change_price"].Value == "True";
+			plu.discount = Convert.ToInt32(match.Groups["discount"].Value);
+			plu.name = match.Groups["name"].Value;
+			plu.memory = Convert.ToInt32(match.Groups["plu_index"].Value) + 1;
+			plu.price = Convert.ToInt32(match.Groups["price"].Value);
+			plu.purchase_price = Convert.ToInt32(match.Groups["purchase_price"].Value);
+			plu.prod_id = Convert.ToInt32(match.Groups["product_id"].Value);
+			plu.tax = Convert.ToByte(match.Groups["tax"].Value);
+			plu.unit = (byte)match.Groups["unit"].Value[0];
+			return plu;
 		}
 		internal static bool TryParseVersion(string response, out int version, out int build)
 		{
@@ -229,9 +229,9 @@ namespace Bravenex.LegacyZendalorHelperClasses
 			{
 				return false;
 			}
-			foreach (var text in ip.Split('.'))
+			foreach (var octet in ip.Split('.'))
 			{
-				if (Convert.ToInt32(text) > 255)
+				if (Convert.ToInt32(octet) > 255)
 				{
 					return false;
 				}
@@ -240,34 +240,34 @@ namespace Bravenex.LegacyZendalorHelperClasses
 		}
 		internal static netNetworkSetting ReadNetworkSetting(BinaryReader reader)
 		{
-			var netNetworkSetting = new netNetworkSetting();
+			var setting = new netNetworkSetting();
 			var array = reader.ReadBytes(16);
-			netNetworkSetting._server_ip = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._server_ip = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(4);
 			// The fourth byte is ignored, so ports are limited to 24 bits.
-			netNetworkSetting._port = array[0] + array[1] * 256 + array[2] * 65536;
+			setting._port = array[0] + array[1] * 256 + array[2] * 65536;
 			array = reader.ReadBytes(20);
-			netNetworkSetting._ssid = Encoding.GetEncoding(1256).GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._ssid = Encoding.GetEncoding(1256).GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._security_mode = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._security_mode = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._encrypt_type = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._encrypt_type = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(20);
-			netNetworkSetting._wskey = Encoding.GetEncoding(1256).GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._wskey = Encoding.GetEncoding(1256).GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._local_ip = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._local_ip = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._network_ip_mask = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
+			setting._network_ip_mask = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
 			array = reader.ReadBytes(16);
-			netNetworkSetting._defult_getway = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
-			return netNetworkSetting;
+			setting._defult_getway = Encoding.ASCII.GetString(array, 0, array.Length).TrimEnd('\0');
+			return setting;
 		}
 		internal static byte[] SerializePluText(netPLU plu)
 		{
 			// Comma-separated text line with the zero-based slot first. A comma inside name or
 			// barcode would shift the fields that follow it.
-			var @string = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12}\n", plu.memory - 1, plu.prod_id, plu.price, plu.discount, plu.name, plu.barcode, (char)plu.unit, (char)plu.attrib, plu.tax, plu.change_price ? "True" : "False", plu.purchase_price, plu.stock, plu.point_order);
-			return Encoding.GetEncoding(1256).GetBytes(@string);
+			var line = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12}\n", plu.memory - 1, plu.prod_id, plu.price, plu.discount, plu.name, plu.barcode, (char)plu.unit, (char)plu.attrib, plu.tax, plu.change_price ? "True" : "False", plu.purchase_price, plu.stock, plu.point_order);
+			return Encoding.GetEncoding(1256).GetBytes(line);
 		}
 		internal static byte[] NumberToBytes(int value)
 		{
