@@ -289,13 +289,13 @@ namespace Bravenex.LegacyZendalorHelperClasses
 				var list = new List<byte>();
 				list.AddRange(IntToLittleEndian(plu.memory - 1, 4));
 				list.AddRange(IntToLittleEndian(plu.prod_id, 4));
-				list.AddRange(IntToLittleEndian(Convert.ToInt32(plu.price), 4));
-				list.AddRange(IntToLittleEndian(Convert.ToInt32(plu.discount), 4));
+				list.AddRange(IntToLittleEndian(plu.price, 4));
+				list.AddRange(IntToLittleEndian(plu.discount, 4));
 				list.AddRange(StringToFixedBytes(plu.name, 30));
 				list.AddRange(StringToFixedBytes(plu.barcode, 20));
-				list.Add(Convert.ToByte(plu.unit));
+				list.Add(plu.unit);
 				list.Add(plu.attrib);
-				list.Add(Convert.ToByte(plu.tax));
+				list.Add(plu.tax);
 				list.Add(Convert.ToByte(plu.change_price));
 				list.AddRange(IntToLittleEndian(0, 4));
 				list.AddRange(IntToLittleEndian(0, 4));
@@ -303,7 +303,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
 				list.AddRange(IntToLittleEndian(plu.purchase_price, 4));
 				list.AddRange(IntToLittleEndian(plu.stock, 4));
 				list.AddRange(IntToLittleEndian(plu.point_order, 4));
-				list.Add(Convert.ToByte(plu.reserve));
+				list.Add(plu.reserve);
 				list.Add(0);
 				list.Add(0);
 				list.Add(0);

@@ -127,8 +127,8 @@ namespace Bravenex.LegacyZendalorModel
         }
 
         /// <summary>
-        /// This overload produces the same totals as the other one, but it parses product_id into
-        /// Product_id.
+        /// This overload produces the same totals as the other one, but it copies the number
+        /// product_id into Product_id.
         /// </summary>
         public netReceiptDetail(int receipt_no, string serial_no, int product_id, string name, string price, string weight_quantity
             , string unit, string discount, string tax, string total_detail_tax)
@@ -137,7 +137,7 @@ namespace Bravenex.LegacyZendalorModel
             this.Receipt_no = receipt_no;
             try
             {
-                this.Product_id = Convert.ToInt32(product_id);                
+                this.Product_id = product_id;
                 this.Discount = Convert.ToInt32(discount);
                 this.Name = name;
                 this.Price = Convert.ToInt32(price);

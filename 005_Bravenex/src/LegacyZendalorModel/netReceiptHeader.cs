@@ -114,8 +114,7 @@ namespace Bravenex.LegacyZendalorModel
             header.Total_item_from_plu = Convert.ToByte(Total_Item_from_PLU);
             // The invoice type is taken from the first digit character, so '0' gives 0, which is
             // shown as a sale. A non-digit gives an out-of-range byte.
-            byte char_to_int = (byte)(invoiceType[0] - '0');
-            header.Invoice_type = char_to_int;
+            header.Invoice_type = (byte)(invoiceType[0] - '0');
         }
 
         /// <summary>
