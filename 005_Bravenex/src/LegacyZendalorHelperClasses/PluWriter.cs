@@ -61,7 +61,7 @@ public class PLUWriter {
 				while (position < allPlus.Count) {
 					// Each record is 98 bytes, so five records make 490 bytes. The loop below then
 					// adds 22 zero bytes to reach one 512-byte block.
-					for (index = 0; index < 5; index++) {
+					for (index = 0; index < Global.PLU_In_Sector; index++) {
 						if (position >= allPlus.Count) {
 							// Past the end of the list, the last block is filled with blank
 							// records up to slot 35 and with empty records after that.

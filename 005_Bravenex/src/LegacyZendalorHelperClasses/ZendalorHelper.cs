@@ -291,8 +291,8 @@ namespace Bravenex.LegacyZendalorHelperClasses
 				list.AddRange(IntToLittleEndian(plu.prod_id, 4));
 				list.AddRange(IntToLittleEndian(plu.price, 4));
 				list.AddRange(IntToLittleEndian(plu.discount, 4));
-				list.AddRange(StringToFixedBytes(plu.name, 30));
-				list.AddRange(StringToFixedBytes(plu.barcode, 20));
+				list.AddRange(StringToFixedBytes(plu.name, Global.MAX_NAME_LENGTH));
+				list.AddRange(StringToFixedBytes(plu.barcode, Global.MAX_BARCODE_NUM));
 				list.Add(plu.unit);
 				list.Add(plu.attrib);
 				list.Add(plu.tax);

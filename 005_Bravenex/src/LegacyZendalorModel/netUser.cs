@@ -16,10 +16,10 @@ namespace Bravenex.LegacyZendalorModel
             set
             {
                 // A user name is cut to 29 characters. A null value throws.
-                if (value.Length < 30)
+                if (value.Length < Global.MAX_NAME_LENGTH)
                     m_txtUserName = value;
                 else
-                    m_txtUserName = value.Substring(0, (30 - 1));
+                    m_txtUserName = value.Substring(0, (Global.MAX_NAME_LENGTH - 1));
             }
         }        
     }
