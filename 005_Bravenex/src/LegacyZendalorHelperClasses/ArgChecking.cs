@@ -55,7 +55,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
             // Footer lines are checked before header lines. A null entry throws.
             foreach (string s in netPrinterSetting.FooterTitle)
             {
-                if (s.Length >= Bravenex.LegacyZendalorModel.Global.HEDER_FOOTER_LENGTH)
+                if (s.Length >= Global.HEDER_FOOTER_LENGTH)
                 {
                     message = "Max length for header and foter is: " + (Global.HEDER_FOOTER_LENGTH - 1);
                     return CommandResult.ExceptionError;
@@ -64,7 +64,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
 
             foreach (string s in netPrinterSetting.HeaderTitle)
             {
-                if (s.Length >= Bravenex.LegacyZendalorModel.Global.HEDER_FOOTER_LENGTH)
+                if (s.Length >= Global.HEDER_FOOTER_LENGTH)
                 {
                     message = "Max length for header and foter is: " + (Global.HEDER_FOOTER_LENGTH - 1);
                     return CommandResult.ExceptionError;
@@ -91,7 +91,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
                 return CommandResult.ExceptionError;
             }
 
-            foreach (Bravenex.LegacyZendalorModel.netUser user in userList)
+            foreach (netUser user in userList)
             {
                 if (user.Password.Length == 0 || user.Password.Length > 5)
                 {
@@ -99,8 +99,8 @@ namespace Bravenex.LegacyZendalorHelperClasses
                     return CommandResult.ExceptionError;
                 }
 
-                if (!(user.Role == (byte)Bravenex.LegacyZendalorModel.ConstDefines.UserRole.NormalUser || 
-                    user.Role == (byte)Bravenex.LegacyZendalorModel.ConstDefines.UserRole.AdminUser))
+                if (!(user.Role == (byte)ConstDefines.UserRole.NormalUser || 
+                    user.Role == (byte)ConstDefines.UserRole.AdminUser))
                 {
                     message = "Correct role value is 'UserRole.NormalUser' as NormalUser and 'UserRole.AdminUser' as AdminUser";
                     return CommandResult.ExceptionError;
