@@ -22,7 +22,7 @@ namespace Bravenex.LegacyZendalorHelperClasses
                 message = "Max correct gorfeh name length is: " + 29;
                 return CommandResult.ExceptionError;
             }
-            // A byte is always at least 0, so only the upper limits do any work here.
+            // TaxAmount is a byte, so its lower limit does no work here.
             if (netSystemSetting.WorkstationNumber >= 0 && netSystemSetting.WorkstationNumber <= 255)
             {
                 if (netSystemSetting.TaxAmount >= 0 && netSystemSetting.TaxAmount <= 99)
