@@ -98,7 +98,7 @@ namespace Bravenex.LegacyZendalorModel
         /// <returns></returns>
         public static netPLU EmptyPLU()
         {
-            netPLU PLU = new netPLU()
+            _empty = new netPLU()
             {
                 attrib = 69,
                 barcode = "",
@@ -111,8 +111,6 @@ namespace Bravenex.LegacyZendalorModel
                 tax = 0,
                 reserve = 0
             };
-
-            _empty = PLU;
 
             return _empty;
         }
