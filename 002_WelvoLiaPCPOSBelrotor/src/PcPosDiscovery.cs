@@ -274,14 +274,14 @@ namespace WelvoLia.PCPOS.Belrotor
         private static string ConvertEnToFaString(string merchantName)
         {
             // Custom conversion between en and fa digits
-            char[] enNumbers = { '۰', '۱', '۲', '۳', '۴', '۵', '۶', '۷', '۸', '۹' };
-            char[] faNumbers = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
+            char[] faNumbers = { '۰', '۱', '۲', '۳', '۴', '۵', '۶', '۷', '۸', '۹' };
+            char[] enNumbers = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
             var output = merchantName ?? string.Empty;
-            // Each ASCII digit is replaced by the character at the same index of enNumbers, so
+            // Each ASCII digit is replaced by the character at the same index of faNumbers, so
             // "Shop 12" is compared in that digit form. A null name becomes empty.
-            for (var index = 0; index < faNumbers.Length; index++)
+            for (var index = 0; index < enNumbers.Length; index++)
             {
-                output = output.Replace(faNumbers[index], enNumbers[index]);
+                output = output.Replace(enNumbers[index], faNumbers[index]);
             }
 
             return output;
