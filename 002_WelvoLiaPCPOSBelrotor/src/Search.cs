@@ -37,14 +37,14 @@ namespace WelvoLia.PCPOS.Belrotor
         {
             get
             {
-                TLV tLV = new TLV("", "D2");
+                TLV orderIdTlv = new TLV("", "D2");
                 // TryGetValue overwrites the initial TLV. This branch restores an empty D2 TLV
                 // when the key is absent or maps to null, so callers never get null.
-                if (!SearchData.TryGetValue(SearchParam.OrderId, out tLV) || tLV == null)
+                if (!SearchData.TryGetValue(SearchParam.OrderId, out orderIdTlv) || orderIdTlv == null)
                 {
-                    tLV = new TLV("", "D2");
+                    orderIdTlv = new TLV("", "D2");
                 }
-                return tLV;
+                return orderIdTlv;
             }
         }
         /// <summary>

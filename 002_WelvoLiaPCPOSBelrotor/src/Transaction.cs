@@ -82,7 +82,7 @@ namespace WelvoLia.PCPOS.Belrotor
         /// </summary>
         internal Transaction SetMultiAccount<T>(List<T> multiAccountValue, MultiAccountMode multiAccountMode) where T : IMultiAccountProvider
         {
-            string s = "";
+            string multiAccountInfo = "";
             _multiAccountMode = multiAccountMode;
             if (multiAccountValue is List<MultiAccountPosDivider>)
                 _multiAccountValue = multiAccountValue.
@@ -92,7 +92,7 @@ namespace WelvoLia.PCPOS.Belrotor
                     ConvertAll(x => x as MultiAccountPosDividerEx);
             if (multiAccountValue is List<MultiAccountPosDivider>)
             {
-                List<MultiAccountPosDivider> mv = multiAccountValue as List<MultiAccountPosDivider>;
+                List<MultiAccountPosDivider> dividers = multiAccountValue as List<MultiAccountPosDivider>;
                 try
                 {
                     switch (multiAccountMode)
@@ -100,21 +100,21 @@ namespace WelvoLia.PCPOS.Belrotor
                         case MultiAccountMode.PercentOld:
                             // PercentOld entry: a two-digit index plus a two-char percent. Index 5
                             // with "40" gives "0540".
-                            s += Convert.ToByte(MultiAccountMode.PercentOld);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDivider item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.PercentOld);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDivider item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 sb.Append(string.Format("{0,2:00}", item.Index));
                                 sb.Append(item.Value.PadLeft(2, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         case MultiAccountMode.AmountOld:
-                            s += Convert.ToByte(MultiAccountMode.AmountOld);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDivider item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.AmountOld);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDivider item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 sb.Append(string.Format("{0,2:00}", item.Index));
@@ -122,14 +122,14 @@ namespace WelvoLia.PCPOS.Belrotor
                                 // 999999999999 ceiling on Amount in CheckConfigPolicy. Index 12
                                 // with "150000" gives "12000000150000".
                                 sb.Append(item.Value.PadLeft(12, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         case MultiAccountMode.PercentNew:
-                            s += Convert.ToByte(MultiAccountMode.PercentNew);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDivider item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.PercentNew);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDivider item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 // New modes prefix each entry with "1" and widen the index to four
@@ -138,22 +138,22 @@ namespace WelvoLia.PCPOS.Belrotor
                                 sb.Append(1);
                                 sb.Append(string.Format("{0,4:0000}", item.Index));
                                 sb.Append(item.Value.PadLeft(3, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         case MultiAccountMode.AmountNew:
-                            s += Convert.ToByte(MultiAccountMode.AmountNew);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDivider item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.AmountNew);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDivider item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 sb.Append(1);
                                 sb.Append(string.Format("{0,4:0000}", item.Index));
                                 sb.Append(item.Value.PadLeft(12, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         default:
                             throw new ArgumentOutOfRangeException("multiAccountMode", multiAccountMode, string.Format("Parameter {0} is null or invalid,", nameof(multiAccountMode)));
@@ -169,15 +169,15 @@ namespace WelvoLia.PCPOS.Belrotor
             }
             else if (multiAccountValue is List<MultiAccountPosDividerEx>)
             {
-                List<MultiAccountPosDividerEx> mv = multiAccountValue as List<MultiAccountPosDividerEx>;
+                List<MultiAccountPosDividerEx> dividers = multiAccountValue as List<MultiAccountPosDividerEx>;
                 try
                 {
                     switch (multiAccountMode)
                     {
                         case MultiAccountMode.PercentOld:
-                            s += Convert.ToByte(MultiAccountMode.PercentOld);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDividerEx item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.PercentOld);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDividerEx item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 // In the IBAN form the IBAN itself stands in place of the row
@@ -185,26 +185,26 @@ namespace WelvoLia.PCPOS.Belrotor
                                 // with "IR".
                                 sb.Append(item.Iban);
                                 sb.Append(item.Value.PadLeft(2, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         case MultiAccountMode.AmountOld:
-                            s += Convert.ToByte(MultiAccountMode.AmountOld);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDividerEx item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.AmountOld);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDividerEx item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 sb.Append(item.Iban);
                                 sb.Append(item.Value.PadLeft(12, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         case MultiAccountMode.PercentNew:
-                            s += Convert.ToByte(MultiAccountMode.PercentNew);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDividerEx item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.PercentNew);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDividerEx item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 // New modes in the IBAN form prefix each entry with "3" instead of
@@ -212,22 +212,22 @@ namespace WelvoLia.PCPOS.Belrotor
                                 sb.Append(3);
                                 sb.Append(item.Iban);
                                 sb.Append(item.Value.PadLeft(3, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         case MultiAccountMode.AmountNew:
-                            s += Convert.ToByte(MultiAccountMode.AmountNew);
-                            s += string.Format("{0,2:00}", multiAccountValue.Count);
-                            foreach (MultiAccountPosDividerEx item in mv)
+                            multiAccountInfo += Convert.ToByte(MultiAccountMode.AmountNew);
+                            multiAccountInfo += string.Format("{0,2:00}", multiAccountValue.Count);
+                            foreach (MultiAccountPosDividerEx item in dividers)
                             {
                                 StringBuilder sb = new StringBuilder();
                                 sb.Append(3);
                                 sb.Append(item.Iban);
                                 sb.Append(item.Value.PadLeft(12, '0'));
-                                s += sb.ToString();
+                                multiAccountInfo += sb.ToString();
                             }
-                            MultiAccountInfo = s;
+                            MultiAccountInfo = multiAccountInfo;
                             break;
                         default:
                             throw new ArgumentOutOfRangeException("multiAccountMode", multiAccountMode, string.Format("Parameter {0} is null or invalid,", nameof(multiAccountMode)));
@@ -263,9 +263,9 @@ namespace WelvoLia.PCPOS.Belrotor
                 List<MultiAccountPosDivider> dividers = new List<MultiAccountPosDivider>();
 
                 List<string> ibans = new List<string>();
-                multiAccountValueEx.ForEach(mv =>
+                multiAccountValueEx.ForEach(divider =>
                 {
-                    ibans.Add(mv.Iban);
+                    ibans.Add(divider.Iban);
                 });
 
                 string jsonTxt = JsonConvert.SerializeObject(
@@ -376,7 +376,7 @@ namespace WelvoLia.PCPOS.Belrotor
                 Result.TransactionNo = new string(message.GetRange(currentIndex, 7).ToArray()).TrimEnd('\0');
                 currentIndex += 7;
 
-                byte[] message1 = new byte[16];
+                byte[] dateBytes = new byte[16];
 
                 // Six chars between TransactionNo and the date are skipped. They are not read into
                 // any field.
@@ -395,8 +395,8 @@ namespace WelvoLia.PCPOS.Belrotor
                     // The date is taken from the raw bytes rather than the decoded chars, and it
                     // is read as 8 Int16 values. Its byte offset is currentIndex*2, which works
                     // out to char 54, or byte 108.
-                    Array.Copy(buffer, currentIndex * 2, message1, 0, 16);
-                    PosDateTime persianPosDate = Utility.GetPersianPosDate(Utility.ByteArrayToInt16Array(message1));
+                    Array.Copy(buffer, currentIndex * 2, dateBytes, 0, 16);
+                    PosDateTime persianPosDate = Utility.GetPersianPosDate(Utility.ByteArrayToInt16Array(dateBytes));
 
                     Result.TransactionDate = persianPosDate.Date;
                     Result.TransactionTime = persianPosDate.Time;
@@ -772,15 +772,15 @@ namespace WelvoLia.PCPOS.Belrotor
                 {
                     if (_multiAccountValue.Count <= 0 || _multiAccountValue.Count > maxIban)
                         throw new PcPosBadInputException("Multi-Account must be set and the count must be between 1 to 10.", BelrotorErrorCodes.MultiAccountCount);
-                    if (_multiAccountValue.Exists(mmpd => mmpd.Index <= 0 || mmpd.Index >= 10000))
+                    if (_multiAccountValue.Exists(divider => divider.Index <= 0 || divider.Index >= 10000))
                         throw new PcPosBadInputException("Index must be between 1 to 9999", BelrotorErrorCodes.UnallowableAccountRowIndex);
                     // decimal.Parse throws on a non-numeric value. Percent modes must total
                     // exactly 100, while amount modes must total exactly Amount; for example,
                     // 60000 + 40000 suits an Amount of 100000.
                     decimal sum = 0;
-                    _multiAccountValue.ForEach(mav =>
+                    _multiAccountValue.ForEach(divider =>
                     {
-                        sum += decimal.Parse(mav.Value);
+                        sum += decimal.Parse(divider.Value);
                     });
                     if (_multiAccountMode == MultiAccountMode.PercentOld || _multiAccountMode == MultiAccountMode.PercentNew)
                     {
@@ -805,12 +805,12 @@ namespace WelvoLia.PCPOS.Belrotor
                         throw new PcPosBadInputException("Multi-Account must be set and the count must be between 1 to 10.", BelrotorErrorCodes.MultiAccountCount);
                     // The prefix check ignores case, so "ir" passes, and the length must be
                     // exactly 26.
-                    if (_multiAccountValueEx.Exists(mmpd => (!mmpd.Iban.StartsWith("IR", StringComparison.InvariantCultureIgnoreCase)) || (mmpd.Iban.Length != 26)))
+                    if (_multiAccountValueEx.Exists(divider => (!divider.Iban.StartsWith("IR", StringComparison.InvariantCultureIgnoreCase)) || (divider.Iban.Length != 26)))
                         throw new PcPosBadInputException("IBANs must be start with IR and their length must be 26", BelrotorErrorCodes.InvalidIban);
                     decimal sum = 0;
-                    _multiAccountValueEx.ForEach(mav =>
+                    _multiAccountValueEx.ForEach(divider =>
                     {
-                        sum += decimal.Parse(mav.Value);
+                        sum += decimal.Parse(divider.Value);
                     });
                     if (_multiAccountMode == MultiAccountMode.PercentOld || _multiAccountMode == MultiAccountMode.PercentNew)
                     {
