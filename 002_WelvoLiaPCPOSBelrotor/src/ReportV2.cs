@@ -207,7 +207,7 @@ namespace WelvoLia.PCPOS.Belrotor
                 catch (Exception ex)
                 {
                     Utility.LogPcPos(ex);
-                    return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = 0 };
+                    return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = (int)PcPosStatusCodes.NotConnected };
                 }
 
                 // The Inm frame uses the Belrotor version and the request below uses BelrotorV2.
@@ -291,22 +291,22 @@ namespace WelvoLia.PCPOS.Belrotor
             catch (System.Net.Sockets.SocketException ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = 0 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = (int)PcPosStatusCodes.NotConnected };
             }
             catch (System.IO.IOException ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = 0 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = (int)PcPosStatusCodes.NotConnected };
             }
             catch (BaseExceptions ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = 5 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = (int)PcPosStatusCodes.UnsuccessfulTransaction };
             }
             catch (Exception ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = 5 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId, PcPosStatusCode = (int)PcPosStatusCodes.UnsuccessfulTransaction };
             }
             finally
             {

@@ -202,7 +202,7 @@ namespace WelvoLia.PCPOS.Belrotor
                 catch (Exception ex)
                 {
                     Utility.LogPcPos(ex);
-                    return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = 0 };
+                    return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = (int)PcPosStatusCodes.NotConnected };
                 }
 
                 // The Inm frame uses the Belrotor version and the request below uses BelrotorV2.
@@ -288,22 +288,22 @@ namespace WelvoLia.PCPOS.Belrotor
             catch (System.Net.Sockets.SocketException ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = 0 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = (int)PcPosStatusCodes.NotConnected };
             }
             catch (System.IO.IOException ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = 0 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = (int)PcPosStatusCodes.NotConnected };
             }
             catch (BaseExceptions ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = 5 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = (int)PcPosStatusCodes.UnsuccessfulTransaction };
             }
             catch (Exception ex)
             {
                 Utility.LogPcPos(ex);
-                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = 5 };
+                return new PosReportResult(new List<PosReport>()) { OrderId = OrderId.RawData, PcPosStatusCode = (int)PcPosStatusCodes.UnsuccessfulTransaction };
             }
             finally
             {
