@@ -447,7 +447,7 @@ namespace WelvoLia.PCPOS.Belrotor
                 {
                     // Validation runs inside the try, before connecting, so invalid input never
                     // opens the port. A PcPosBadInputException is reported through the
-                    // BaseExceptions handler, assuming it derives from it. A FormatException from
+                    // BaseExceptions handler, as it derives from BaseExceptions. A FormatException from
                     // parsing multi-account values falls to the general handler as
                     // UnsuccessfulTransaction.
                     CheckConfigPolicy();
