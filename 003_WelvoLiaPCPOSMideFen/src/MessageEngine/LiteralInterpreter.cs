@@ -1,16 +1,18 @@
 namespace WelvoLia.PCPOS.MideFen.MessageEngine
 {
-
-    public class IxranexInterpreter : Interpreter
+    /// <summary>
+    /// Writes each character as one byte (its low 8 bits) and reads each byte back as one character.
+    /// </summary>
+    public class LiteralInterpreter : Interpreter
     {
-        public static IxranexInterpreter INSTANCE;
+        public static LiteralInterpreter INSTANCE;
 
-        static IxranexInterpreter()
+        static LiteralInterpreter()
         {
-            INSTANCE = new IxranexInterpreter();
+            INSTANCE = new LiteralInterpreter();
         }
 
-        public IxranexInterpreter()
+        public LiteralInterpreter()
         {
         }
 
