@@ -26,13 +26,13 @@ internal class SspCom : PcPos
             base.Dispose();
             // The dispose message is built after base.Dispose() has run. Send and disconnect
             // failures are swallowed.
-            PcPosMsg a = CreateDisposePcPosMsg(Pack);
+            PcPosMsg disposeMsg = CreateDisposePcPosMsg(Pack);
             try
             {
                 if (Channel != null)
                 {
 
-                    Channel.send(a);
+                    Channel.send(disposeMsg);
                     Channel.disconnect();
                 }
             }

@@ -27,7 +27,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
         /// </summary>
         internal override void Dispose()
         {
-            PcPosMsg a = CreateDisposePcPosMsg(Pack);
+            PcPosMsg disposeMsg = CreateDisposePcPosMsg(Pack);
             try
             {
                 if (Channel != null)
@@ -36,7 +36,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                     {
                         Channel.connect();
                     }
-                    Channel.send(a);
+                    Channel.send(disposeMsg);
                     Channel.disconnect();
                     // Clearing Channel makes the next Initialization build a new NetworkChannel.
                     Channel = null;
