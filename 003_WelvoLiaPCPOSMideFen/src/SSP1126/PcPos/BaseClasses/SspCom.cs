@@ -46,7 +46,7 @@ internal class SspCom : PcPos
             if (ReInitialization)
             {
                 Channel?.disconnect();
-                Channel = new SerialChannel(PortName, BaudRate, (ISOPackager)Pack, this.SepTimer);
+                Channel = new SerialChannel(PortName, BaudRate, Pack, this.SepTimer);
                 this.Channel.SSPSerialDataReceived += this.SSPSerialResultReceived;
                 ReInitialization = false;
             }

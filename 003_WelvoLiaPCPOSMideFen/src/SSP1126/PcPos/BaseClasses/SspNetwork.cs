@@ -57,7 +57,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
             // Ip change is not applied here while a channel exists.
             if (Channel == null)
             {
-                Channel = new NetworkChannel(ReInitialization, Ip, Port, (ISOPackager)Pack, this.SepTimer);
+                Channel = new NetworkChannel(ReInitialization, Ip, Port, Pack, this.SepTimer);
                 this.Channel.SSPSerialDataReceived += this.SSPSerialResultReceived;
             }
         }
