@@ -874,7 +874,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                 case AsyncType.Async:
                     // convert false makes PosResultReceived use SSPPosResult as already filled in
                     // above.
-                    var t = PosResultReceived(null, false);
+                    PosResultReceived(null, false);
                     return null;
                 default:
                     return null;
