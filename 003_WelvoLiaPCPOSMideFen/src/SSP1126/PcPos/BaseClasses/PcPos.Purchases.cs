@@ -130,10 +130,10 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                             // example, with three entries and "IR..A;700;IR..C;300", the slots
                             // become "700,0,300" and the total 1000 must equal mainAmount.
                             string[] MsgThirdAmounts = amounts.Split(';');
-                            string[] Concurrence = new string[ShebaRepository.Count];
-                            for (int q = 0; q < Concurrence.Length; q++)
+                            string[] shebaAmounts = new string[ShebaRepository.Count];
+                            for (int q = 0; q < shebaAmounts.Length; q++)
                             {
-                                Concurrence[q] = "0";
+                                shebaAmounts[q] = "0";
                             }
                             for (int q = 0; q < MsgThirdAmounts.Length;)
                             {
@@ -141,14 +141,14 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                                 // value. That exception, an odd number of parts (q + 1 out of
                                 // range) and a key outside 0..Count-1 all land in the catch below,
                                 // which reports "73".
-                                var shebaDic = ShebaRepository.SingleOrDefault(x => x.Value.CompareTo(MsgThirdAmounts[q]) == 0);
+                                var shebaEntry = ShebaRepository.SingleOrDefault(x => x.Value.CompareTo(MsgThirdAmounts[q]) == 0);
 
-                                if (shebaDic.Value != null && shebaDic.Value != string.Empty)
+                                if (shebaEntry.Value != null && shebaEntry.Value != string.Empty)
                                 {
                                     // The amount is always the element right after its sheba, so q
                                     // moves in steps of two.
                                     totall = totall + Int64.Parse(MsgThirdAmounts[q + 1]);
-                                    Concurrence[shebaDic.Key] = MsgThirdAmounts[q + 1];
+                                    shebaAmounts[shebaEntry.Key] = MsgThirdAmounts[q + 1];
                                     q = q + 2;
                                 }
                                 else
@@ -160,7 +160,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                             }
                             // amounts is replaced here, so the message builder gets the positional
                             // comma list, not the caller's pair list.
-                            amounts = string.Join(",", Concurrence);
+                            amounts = string.Join(",", shebaAmounts);
                             if (totall != parsedTotalAmount)
                             {
                                 return SSPRaiseError("04");
@@ -304,19 +304,19 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                             long totall = 0;
                             long parsedTotalAmount = Int64.Parse(mainAmount);
                             string[] MsgThirdAmounts = amounts.Split(';');
-                            string[] Concurrence = new string[ShebaRepository.Count];
-                            for (int q = 0; q < Concurrence.Length; q++)
+                            string[] shebaAmounts = new string[ShebaRepository.Count];
+                            for (int q = 0; q < shebaAmounts.Length; q++)
                             {
-                                Concurrence[q] = "0";
+                                shebaAmounts[q] = "0";
                             }
                             for (int q = 0; q < MsgThirdAmounts.Length;)
                             {
-                                var shebaDic = ShebaRepository.SingleOrDefault(x => x.Value.CompareTo(MsgThirdAmounts[q]) == 0);
+                                var shebaEntry = ShebaRepository.SingleOrDefault(x => x.Value.CompareTo(MsgThirdAmounts[q]) == 0);
 
-                                if (shebaDic.Value != null && shebaDic.Value != string.Empty)
+                                if (shebaEntry.Value != null && shebaEntry.Value != string.Empty)
                                 {
                                     totall = totall + Int64.Parse(MsgThirdAmounts[q + 1]);
-                                    Concurrence[shebaDic.Key] = MsgThirdAmounts[q + 1];
+                                    shebaAmounts[shebaEntry.Key] = MsgThirdAmounts[q + 1];
                                     q = q + 2;
                                 }
                                 else
@@ -326,7 +326,7 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
                                 }
 
                             }
-                            amounts = string.Join(",", Concurrence);
+                            amounts = string.Join(",", shebaAmounts);
                             if (totall != parsedTotalAmount)
                             {
                                 return SSPRaiseError("04");

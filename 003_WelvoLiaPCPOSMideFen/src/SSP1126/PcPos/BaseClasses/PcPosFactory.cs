@@ -796,8 +796,8 @@ namespace WelvoLia.PCPOS.MideFen.SSP1126.PcPos.BaseClasses
 			{
 				// String.Compare here is ordinal-aware and case-sensitive, so "com3" and "COM3"
 				// count as different ports and cause the open port to be disposed and reopened.
-				bool isColPortSame = String.Compare(_com.PortName, comPort) == 0;
-				if ( !isColPortSame )
+				bool isComPortSame = String.Compare(_com.PortName, comPort) == 0;
+				if ( !isComPortSame )
 				{
 					// The old port is disposed before the new SspCom is built, so the two never
 					// hold a serial port at the same moment; reversing this order could fail when
