@@ -28,8 +28,8 @@ namespace WelvoLia.PCPOS.MideFen.MessageEngine
             // b must hold at least offset + 2 * data.Length bytes.
             for (int i = 0; i < data.Length; i++)
             {
-                b[offset + i * 2] = (HEX_ASCII[(data[i] & 0xf0) >> 4]);
-                b[offset + i * 2 + 1] = (HEX_ASCII[data[i] & 0x0f]);
+                b[offset + i * 2] = HEX_ASCII[(data[i] & 0xf0) >> 4];
+                b[offset + i * 2 + 1] = HEX_ASCII[data[i] & 0x0f];
             }
         }
 
@@ -48,7 +48,7 @@ namespace WelvoLia.PCPOS.MideFen.MessageEngine
                 int b1Int = (b1 > 64 ? 10 + b1 - 65 : b1 - 48);
                 binaryData[i] = (byte)(b1Int << 4 | (b2 > 64 ? 10 + b2 - 65 : b2 - 48));
             }
-            return (binaryData);
+            return binaryData;
         }
     }
 

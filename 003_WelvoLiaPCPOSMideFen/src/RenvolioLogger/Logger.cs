@@ -88,7 +88,7 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
             {
                 try
                 {
-                    logger = (Logger)NameRegistrar.get(("logger." + name));
+                    logger = (Logger)NameRegistrar.get("logger." + name);
                 }
                 catch (NotFoundException e)
                 {
@@ -134,7 +134,7 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
         /// </summary>
         public static Hashtable getMap()
         {
-            return (getInstance().registrar);
+            return getInstance().registrar;
         }
 
         
@@ -159,7 +159,7 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
             lock (r)
             {
                 r.Add(key, value);
-            };
+            }
         }
 
         
@@ -171,8 +171,8 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
             Hashtable r = getMap();
             lock (r)
             {
-                r.Remove((key));
-            };
+                r.Remove(key);
+            }
         }
 
         
@@ -221,8 +221,8 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
                     p.WriteLine(inner + entry.Key.ToString() + ": " + value.GetType().Name);
                     if (detail && value is Loggeable)
                         ((Loggeable)value).dump(p, inner + "  ");
-                };
-            };
+                }
+            }
         }
         /// <summary>
         /// Same listing appended to a StringBuilder, with a newline before each line. tableName is
@@ -240,8 +240,8 @@ namespace WelvoLia.PCPOS.MideFen.RenvolioLogger
                     p.Append(Environment.NewLine + inner + entry.Key.ToString() + ": " + value.GetType().Name);
                     if (detail && value is Loggeable)
                         ((Loggeable)value).dump(p, inner + "  ", tableName);
-                };
-            };
+                }
+            }
         }
     }
     public class NotFoundException : System.Exception
